@@ -1,0 +1,278 @@
+using LorveRo.Core.Common;
+using LorveRo.Core.Sign;
+using LorveRo.Host.Common;
+using LorveRo.Host.Forms;
+using LorveRo.Host.Helpers;
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography.X509Certificates;
+using System.Web;
+using System.Web.Http;
+using System.Web.Http.Cors;
+
+namespace LorveRo.Host.API
+{
+    [EnableCors(origins: "*", headers: "*", methods: "*")]
+    public class CyberCRMController : ApiController
+    {
+        private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger("CyberCRM");
+
+        [HttpPost]
+        [AcceptVerbs("GET", "POST")]
+        public CertificateInfo GetCert(string Mst)
+        {
+            var response = new CertificateInfo();
+            using (var form = new frm_SelectCertMetro(Mst))
+            {
+                form.Cert = new CertificateInfo();
+                form.TopMost = true;
+                if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    response = form.Cert;
+                }
+            }
+
+            return response;
+        }
+        //api/CyberCRM/SignPdf
+        [HttpPost]
+        [AcceptVerbs("GET", "POST")]
+        public PdfSignInfo_CRM SignPdf([FromBody]PdfSignInfo_CRM signinfo)
+        {
+
+            try
+            {
+                string err = "";
+                int errcode = 100;
+                X509Certificate2 Certs = new X509Certificate2();
+                TemplatePDF TemplatePDF = new TemplatePDF();
+                var form = new frm_PDFSigningOptions(signinfo.MST, signinfo.CertSerial);
+                form.Cert = new X509Certificate2();
+                form.TemplatePDF = new TemplatePDF();
+                form.TopMost = true;
+                if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    Certs = form.Cert;
+                    TemplatePDF = form.TemplatePDF;
+                    PdfSignTemplate pdfSignTemplate = new PdfSignTemplate();
+                    string Signature = pdfSignTemplate.GetTextSignature(TemplatePDF, Certs, signinfo.SignDate);
+                    string TSAUrl = pdfSignTemplate.GetTSAConfig();
+                    int pada = 0;
+                    if (TemplatePDF.Name != null)
+                    {
+                        if (TemplatePDF.AppearanceMode == "1")
+                        {
+                            pada = 1;
+                        }
+                        if (TemplatePDF.AppearanceMode == "2")
+                        {
+                            pada = 2;
+                        }
+                    }
+
+                    string algorsigner = "SHA1RSA";
+                    if (Certs.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
+                    {
+                        algorsigner = "SHA256RSA";
+                    }
+
+                    PdfSign pdfSign = new PdfSign();
+
+                    signinfo.Status = FileStatus.New;
+                    signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
+                        signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
+                        , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, out err, out errcode);
+
+                    if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
+                    {
+                        signinfo.Status = FileStatus.Signed;
+                        signinfo.ErrorDetail = "";
+
+                        try
+                        {
+                            ResponeTokenAPI _TokenAPI = LogingServer.Login();
+                            if (!string.IsNullOrEmpty(_TokenAPI.token))
+                            {
+                                string RequestPath = "api/cybercrm/signpdf";
+                                string RequestTime = DateTime.Now.ToString();
+                                nInfoCertificate objCheckCert = new nInfoCertificate();
+                                string CertUID = objCheckCert.fX509GetUID(Certs);
+                                string CertUID2 = CertUID.Substring(CertUID.LastIndexOf(":") + 1);
+                                string CertCN = Certs.GetNameInfo(X509NameType.SimpleName, false);
+                                string CertSubject = Certs.Subject;
+                                string SerialNumber = Certs.SerialNumber;
+                                int Partner = 2;
+                                string RequestIP = "CyberQLBH";
+                                string IssuedBy = Certs.GetNameInfo(X509NameType.SimpleName, true);
+                                string ValidFrom = Certs.NotBefore.ToString();
+                                string ValidTo = Certs.NotAfter.ToString();
+
+                                LogingServer.SaveLog(RequestPath, RequestTime, CertUID2, CertCN, CertSubject, SerialNumber, Partner, RequestIP, _TokenAPI.token, IssuedBy, ValidFrom, ValidTo);
+                            }
+                        }
+                        catch
+                        {
+
+                        }
+
+                    }
+                    else
+                    {
+                        if (err.Contains("Invalid algorithm specified"))
+                        {
+                            algorsigner = "SHA1RSA";
+                            signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
+                          signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
+                          , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, out err, out errcode);
+                            if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
+                            {
+                                signinfo.Status = FileStatus.Signed;
+                                signinfo.ErrorDetail = "";
+                                return signinfo;
+                            }
+                        }
+
+                        signinfo.Status = FileStatus.Error;
+                        signinfo.ErrorDetail = err;
+
+                    }
+                }
+            }
+            catch (System.Exception ex)
+            {
+                _logger.Error(ex.ToString());
+                signinfo.Status = FileStatus.Error;
+                signinfo.ErrorDetail = "Lỗi trong quá trình ký. Vui lòng thử lại";
+            }
+
+
+            return signinfo;
+
+        }
+
+        //api/CyberCRM/SignMultiPdf
+        [HttpPost]
+        [AcceptVerbs("GET", "POST")]
+        public PdfSignInfo_CRM SignMultiPdf([FromBody]PdfSignInfo_CRM signinfo)
+        {
+
+            try
+            {
+                string err = "";
+                int errcode = 100;
+                X509Certificate2 Certs = new X509Certificate2();
+                TemplatePDF TemplatePDF = new TemplatePDF();
+                var form = new frm_PDFSigningOptions(signinfo.MST, signinfo.CertSerial);
+                form.Cert = new X509Certificate2();
+                form.TemplatePDF = new TemplatePDF();
+
+                if(!string.IsNullOrEmpty(signinfo.FileData))
+                {
+                    {
+                        X509Certificate2 Cert = LorveRo.Core.Common.DigitalCertificateInfo.GetCert(signinfo.CertSerial);
+                        Certs = Cert;
+                        TemplatePDF = form.TemplatePDF;
+
+                        PdfSignTemplate pdfSignTemplate = new PdfSignTemplate();
+
+                        string Signature = pdfSignTemplate.GetTextSignature(TemplatePDF, Certs, signinfo.SignDate);
+                        string TSAUrl = pdfSignTemplate.GetTSAConfig();
+                        int pada = 0;
+                        if (TemplatePDF.Name != null)
+                        {
+                            if (TemplatePDF.AppearanceMode == "1")
+                            {
+                                pada = 1;
+                            }
+                            if (TemplatePDF.AppearanceMode == "2")
+                            {
+                                pada = 2;
+                            }
+                        }
+
+                        string algorsigner = "SHA1RSA";
+                        if (Certs.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
+                        {
+                            algorsigner = "SHA256RSA";
+                        }
+
+                        PdfSign pdfSign = new PdfSign();
+
+
+                        signinfo.Status = FileStatus.New;
+                        signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
+                            signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
+                            , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, out err, out errcode);
+
+
+                        if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
+                        {
+
+                            signinfo.Status = FileStatus.Signed;
+                            signinfo.ErrorDetail = "";
+
+                            try
+                            {
+                                ResponeTokenAPI _TokenAPI = LogingServer.Login();
+                                if (!string.IsNullOrEmpty(_TokenAPI.token))
+                                {
+                                    string RequestPath = "api/cybercrm/signmultipdf";
+                                    string RequestTime = DateTime.Now.ToString();
+                                    nInfoCertificate objCheckCert = new nInfoCertificate();
+                                    string CertUID = objCheckCert.fX509GetUID(Certs);
+                                    string CertUID2 = CertUID.Substring(CertUID.LastIndexOf(":") + 1);
+                                    string CertCN = Certs.GetNameInfo(X509NameType.SimpleName, false);
+                                    string CertSubject = Certs.Subject;
+                                    string SerialNumber = Certs.SerialNumber;
+                                    int Partner = 2;
+                                    string RequestIP = "CyberQLBH";
+                                    string IssuedBy = Certs.GetNameInfo(X509NameType.SimpleName, true);
+                                    string ValidFrom = Certs.NotBefore.ToString();
+                                    string ValidTo = Certs.NotAfter.ToString();
+
+                                    LogingServer.SaveLog(RequestPath, RequestTime, CertUID2, CertCN, CertSubject, SerialNumber, Partner, RequestIP, _TokenAPI.token, IssuedBy, ValidFrom, ValidTo);
+                                }
+                            }
+                            catch
+                            {
+
+                            }
+
+                        }
+                        else
+                        {
+                            if (err.Contains("Invalid algorithm specified"))
+                            {
+                                algorsigner = "SHA1RSA";
+                                signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
+                              signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
+                              , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, out err, out errcode);
+                                if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
+                                {
+                                    signinfo.Status = FileStatus.Signed;
+                                    signinfo.ErrorDetail = "";
+                                    return signinfo;
+                                }
+                            }
+
+                            signinfo.Status = FileStatus.Error;
+                            signinfo.ErrorDetail = err;
+
+                        }
+                    }
+                } 
+            }
+            catch (System.Exception ex)
+            {
+                _logger.Error(ex.ToString());
+                signinfo.Status = FileStatus.Error;
+                signinfo.ErrorDetail = "C-Lỗi trong quá trình ký. Vui lòng thử lại" + ex.ToString();
+            }
+
+
+            return signinfo;
+
+        }
+    }
+}
