@@ -134,6 +134,7 @@ namespace LorveRo.Core.Sign
                     {
                         outPutFile = savePath + "\\" + Path.GetFileNameWithoutExtension(linkFileData) + "_" + DateTime.Now.ToString("HHmm") + "_signed" + Path.GetExtension(linkFileData);
                     }
+                    new OfficeSignature { DigitalSignatureCertificate = cert }.ApplyDigitalSignature(linkFileData, outPutFile);
                     return outPutFile;
 
                 }
@@ -169,6 +170,10 @@ namespace LorveRo.Core.Sign
                         filesArray.AddRange(folder.GetFiles(filter, SearchOption.AllDirectories));
                     }
                     FileInfo[] fileList = (FileInfo[])filesArray.ToArray(typeof(FileInfo));
+                    foreach (FileInfo file in fileList)
+                    {
+                        SignOfficeLink(file.FullName, savePath, ref message);
+                    }
                     if (fileList.Count() > 0)
                     {
                         code = 0;

@@ -144,7 +144,7 @@ namespace LorveRo.Host.API
                         signinfo.Status = FileStatus.New;
                         signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, textSignature, signinfo.FieldName, signinfo.SignDate,
                             Base64Images, signinfo.SignTemplate, "", signinfo.Page, signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH
-                            , signinfo.SignatureBorder, signinfo.SignatureTextColor, signinfo.FontSize, algorsigner, out err, out errcode);
+                            , signinfo.SignatureBorder, signinfo.SignatureTextColor, signinfo.FontSize, algorsigner, ref err, ref errcode);
                         if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                         {
                             signinfo.Status = 100;
@@ -156,7 +156,7 @@ namespace LorveRo.Host.API
                             algorsigner = "SHA1RSA";
                             signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, textSignature, signinfo.FieldName, signinfo.SignDate,
                               Base64Images, signinfo.SignTemplate, "", signinfo.Page, signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH
-                              , signinfo.SignatureBorder, signinfo.SignatureTextColor, signinfo.FontSize, algorsigner, out err, out errcode);
+                              , signinfo.SignatureBorder, signinfo.SignatureTextColor, signinfo.FontSize, algorsigner, ref err, ref errcode);
                             if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                             {
                                 signinfo.Status = 100;
@@ -208,7 +208,7 @@ namespace LorveRo.Host.API
                     foreach (X509Certificate2 _cert in Certs)
                     {
                         LorveRo.Core.Sign.OfficeSign officeSig = new LorveRo.Core.Sign.OfficeSign("");
-                        signinfo.FileDataSigned = officeSig.SignOfficeBase64(signinfo.FileData, _cert, out err);
+                        signinfo.FileDataSigned = officeSig.SignOfficeBase64(signinfo.FileData, _cert, ref err);
                         if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                         {
                             signinfo.Status = 100;
@@ -256,7 +256,7 @@ namespace LorveRo.Host.API
                 if (tSignDate <= DateTime.Now)
                 {
                     if (signinfo.XmlData != null)
-                        signinfo.XmlData = XmlSig.SignXmlNTK(signinfo.XmlData, signinfo.SignDate, signinfo.TagSign, signinfo.TagSignName, out err, out cert);
+                        signinfo.XmlData = XmlSig.SignXmlNTK(signinfo.XmlData, signinfo.SignDate, signinfo.TagSign, signinfo.TagSignName, ref err, ref cert);
                     if (signinfo.XmlData != null)
                     {
                         signinfo.Status = FileStatus.Signed;
@@ -304,7 +304,7 @@ namespace LorveRo.Host.API
                 if (tSignDate <= DateTime.Now.AddMinutes(5))
                 {
                     if (signinfo.XmlData != null)
-                        signinfo.XmlData = XmlSig.SignXml(signinfo.XmlData, signinfo.TypeID, out err, tSignDate, out CertSerial, out cert);
+                        signinfo.XmlData = XmlSig.SignXml(signinfo.XmlData, signinfo.TypeID, ref err, tSignDate, ref CertSerial, ref cert);
                     if (signinfo.XmlData != null)
                     {
                         signinfo.Status = FileStatus.Signed;
@@ -363,7 +363,7 @@ namespace LorveRo.Host.API
                 if (tSignDate <= DateTime.Now.AddMinutes(5))
                 {
                     if (signinfo.XmlData != null)
-                        signinfo.XmlData = XmlSig.SignXmlTT78(strData, signinfo.TagSign, signinfo.NodeSignature, signinfo.TagSigner, out err, tSignDate, signinfo.SignDate, algor, out CertSerial, out cert);
+                        signinfo.XmlData = XmlSig.SignXmlTT78(strData, signinfo.TagSign, signinfo.NodeSignature, signinfo.TagSigner, ref err, tSignDate, signinfo.SignDate, algor, ref CertSerial, ref cert);
                     if (signinfo.XmlData != null)
                     {
                         signinfo.Status = FileStatus.Signed;
@@ -375,7 +375,7 @@ namespace LorveRo.Host.API
                         if (err.Contains("Invalid algorithm specified"))
                         {
                             algor = "SHA1";
-                            signinfo.XmlData = XmlSig.SignXmlTT78(strData, signinfo.TagSign, signinfo.NodeSignature, signinfo.TagSigner, out err, tSignDate, signinfo.SignDate, algor, out CertSerial, out cert);
+                            signinfo.XmlData = XmlSig.SignXmlTT78(strData, signinfo.TagSign, signinfo.NodeSignature, signinfo.TagSigner, ref err, tSignDate, signinfo.SignDate, algor, ref CertSerial, ref cert);
                             if (signinfo.XmlData == null)
                             {
                                 signinfo.Status = FileStatus.Error;

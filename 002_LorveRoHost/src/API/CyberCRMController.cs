@@ -82,7 +82,7 @@ namespace LorveRo.Host.API
                     signinfo.Status = FileStatus.New;
                     signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
                         signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
-                        , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, out err, out errcode);
+                        , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, ref err, ref errcode);
 
                     if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                     {
@@ -124,7 +124,7 @@ namespace LorveRo.Host.API
                             algorsigner = "SHA1RSA";
                             signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
                           signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
-                          , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, out err, out errcode);
+                          , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, ref err, ref errcode);
                             if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                             {
                                 signinfo.Status = FileStatus.Signed;
@@ -203,7 +203,7 @@ namespace LorveRo.Host.API
                         signinfo.Status = FileStatus.New;
                         signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
                             signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
-                            , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, out err, out errcode);
+                            , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, ref err, ref errcode);
 
 
                         if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
@@ -247,7 +247,7 @@ namespace LorveRo.Host.API
                                 algorsigner = "SHA1RSA";
                                 signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
                               signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
-                              , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, out err, out errcode);
+                              , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, ref err, ref errcode);
                                 if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                                 {
                                     signinfo.Status = FileStatus.Signed;

@@ -7,16 +7,13 @@ using System.Windows.Forms;
 using System.Web.Http.Cors;
 using System.Web;
 using LorveRo.Host.Common;
-using LorveRo.Host.APIs;
 using LorveRo.Core.Sign;
 using LorveRoLib.Pdf;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using LorveRo.Host.Helpers;
-using LorveRoLib.Drawing;
 using LorveRo.Host.Forms;
 using System.Globalization;
-using LorveRo.Core.Verify;
 
 namespace LorveRo.Host.API
 {

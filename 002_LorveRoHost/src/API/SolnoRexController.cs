@@ -10,7 +10,6 @@ using LorveRo.Host.Helpers;
 using LorveRo.Host.Forms;
 using RestSharp;
 using log4net;
-using LorveRo.Host.Model;
 using Newtonsoft.Json;
 
 using System.Globalization;
