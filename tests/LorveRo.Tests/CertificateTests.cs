@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using LorveRo.Host.Common;
+using LorveRo.Host.Forms;
+using LorveRo.Host.Helpers;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace LorveRo.Tests
+{
+    [Collection("Host")]
+    public class CertificateTests
+    {
+        private readonly HostFixture host;
+
+        public CertificateTests(HostFixture host)
+        {
+            this.host = host;
+        }
+
+        [Fact]
+        public void VersionAnswersTheHostFileVersion()
+        {
+            string expected = FileVersionInfo.GetVersionInfo(typeof(LorveRo.Host.Program).Assembly.Location).FileVersion;
+            Assert.Equal(expected, host.Post<string>("api/info/Version", new { }));
+        }
+
+        [Fact]
+        public void SolnoRexStoreListsTheSignerOfATaxCode()
+        {
+            List<CertificateInfo> list = host.Get<List<CertificateInfo>>("api/solnorex/GetCertStore?Mst=0101234567");
+            CertificateInfo signer = list.Single(c => c.Serial == HostFixture.Serial);
+            Assert.Equal("MST:0101234567", signer.UID);
+            Assert.Equal("ketoan@example.com", signer.Email);
+            Assert.Empty(host.Get<List<CertificateInfo>>("api/solnorex/GetCertStore?Mst=9999999999"));
+        }
+
+        [Fact]
+        public void CyberBookStoreListsEveryCertificateForAnEmptyMst()
+        {
+            string json = host.Get<string>("api/cyberbook/GetCertStore?mst=");
+            List<CertificateInfoRA> list = JsonConvert.DeserializeObject<List<CertificateInfoRA>>(json);
+            Assert.Equal(new[] { HostFixture.Serial, HostFixture.ExpiredSerial }, list.Select(c => c.Serial).OrderBy(s => s));
+        }
+
+        [Fact]
+        public void LorvoTorCertStringCarriesUidAndEmail()
+        {
+            CertificateInfo signer = host.Get<List<CertificateInfo>>("api/lorvotor/GetCertString?Mst=").Single(c => c.Serial == HostFixture.Serial);
+            Assert.Equal("MST:0101234567", signer.UID);
+            Assert.Equal(HostFixture.SignerName, signer.CN);
+        }
+
+        [Theory]
+        [InlineData("api/cyberbill/GetCert?Mst=0101234567")]
+        [InlineData("api/solnorex/GetCertAll")]
+        [InlineData("api/lorvotor/GetCert?Mst=")]
+        [InlineData("api/cybercrm/GetCert?Mst=0101234567")]
+        public void SelectDialogReturnsTheApprovedCertificate(string route)
+        {
+            CertificateInfo picked = HostFixture.WithDialog(() => host.Post<CertificateInfo>(route, new { }),
+                form => HostFixture.Approve(form, HostFixture.SignerName));
+            Assert.Equal(HostFixture.Serial, picked.Serial);
+            Assert.Equal("MST:0101234567", picked.UID);
+            Assert.Equal("ketoan@example.com", picked.Email);
+        }
+
+        [Fact]
+        public void CyberBookSelectDialogAnswersStatus100()
+        {
+            CertificateInfo2 picked = HostFixture.WithDialog(() => host.Post<CertificateInfo2>("api/cyberbook/GetCert?Mst=", new { }),
+                form => HostFixture.Approve(form, HostFixture.SignerName));
+            Assert.Equal(100, picked.Status);
+            Assert.Equal(HostFixture.Serial, picked.Serial);
+        }
+
+        [Fact]
+        public void ExpiredCertificateKeepsApproveDisabled()
+        {
+            CertificateInfo picked = HostFixture.WithDialog(() => host.Post<CertificateInfo>("api/cyberbill/GetCertAll", new { }), form =>
+            {
+                Button approve = HostFixture.Choose(form, "Tran Thi Het Han");
+                Label status = HostFixture.Control<Label>(form, "labelStatusCertificates");
+                HostFixture.WaitFor(() => (string)form.Invoke(new Func<string>(() => status.Text)) == "Tình trạng: Chứng thư số đã hết hạn" ? status : null);
+                Assert.False((bool)form.Invoke(new Func<bool>(() => approve.Enabled)));
+                form.Invoke(new Action(() => form.Close()));
+            });
+            Assert.Null(picked.Serial);
+        }
+
+        [Fact]
+        public void TextSignatureFollowsTheTemplate()
+        {
+            PdfSignTemplate template = new PdfSignTemplate();
+            TemplatePDF full = new TemplatePDF { Name = "Mẫu 1", AppearanceMode = "0", OrgProfile = "0", SLabel = "1", SEmail = "1", SOrg = "1", SUnit = "1", STime = "1", Position = "Kế toán trưởng" };
+            string expected = string.Join(Environment.NewLine, "Người ký: Nguyen Van An", "Email: ketoan@example.com", "Cơ quan: Phong Ke Toan,Cong Ty Thu Nghiem",
+                "Chức vụ: Kế toán trưởng", "Thời gian ký: 01-02-2026 10:00:00");
+            Assert.Equal(expected, template.GetTextSignature(full, HostFixture.Signer, "01-02-2026 10:00:00"));
+
+            TemplatePDF organisation = new TemplatePDF { Name = "Mẫu 2", OrgProfile = "1", SLabel = "0", SOrg = "1", SUnit = "0", STime = "0" };
+            Assert.Equal("Nguyen Van An,Cong Ty Thu Nghiem", template.GetTextSignature(organisation, HostFixture.Signer, ""));
+
+            Assert.Equal("Người ký: Nguyen Van An" + Environment.NewLine + "Thời gian ký: 01-02-2026 10:00:00",
+                template.GetTextSignature(new TemplatePDF(), HostFixture.Signer, "01-02-2026 10:00:00"));
+        }
+
+        [Fact]
+        public void TsaAddressIsUsedOnlyWhenSwitchedOn()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "LorveRo", "config", "TSA", "tsa.xml");
+            string saved = File.ReadAllText(path);
+            try
+            {
+                File.WriteAllText(path, "<SignTSA><use>1</use><url>http://127.0.0.1:1/tsa</url></SignTSA>");
+                Assert.Equal("http://127.0.0.1:1/tsa", new PdfSignTemplate().GetTSAConfig());
+                File.WriteAllText(path, "<SignTSA><use>0</use><url>http://127.0.0.1:1/tsa</url></SignTSA>");
+                Assert.Equal("", new PdfSignTemplate().GetTSAConfig());
+            }
+            finally
+            {
+                File.WriteAllText(path, saved);
+            }
+        }
+    }
+}
