@@ -169,7 +169,14 @@ namespace LorveRoLib.Pdf
 
             string digestName = HashAlgorithm == HashAlgorithm.SHA256 ? "SHA-256" : "SHA-1";
             MemoryStream signedRange = new MemoryStream();
-            appearance.RangeStream.CopyTo(signedRange);
+            Stream range = appearance.RangeStream;
+            byte[] buffer = new byte[8192];
+            int read;
+            // The range stream answers -1, not 0, at its end, so Stream.CopyTo cannot be used.
+            while ((read = range.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                signedRange.Write(buffer, 0, read);
+            }
             byte[] hash = DigestUtilities.CalculateDigest(digestName, signedRange.ToArray());
 
             PdfPkcs7 pkcs7 = new PdfPkcs7(null, new[] { signer }, null, digestName, false);
