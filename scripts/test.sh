@@ -11,6 +11,8 @@ for name in signer expired; do
 done
 cert-sync --quiet --user tests/data/issuer.pem
 certmgr -add -crl CA tests/data/issuer.crl > /dev/null
+# Mono keeps new X509Store(StoreLocation.CurrentUser), the store "MY", apart from "My".
+ln -s My "$XDG_CONFIG_HOME/.mono/certs/MY"
 # The runner goes beside the tests, so that the program's folder (Application.ExecutablePath)
 # holds Resources/times.ttf as it does beside LorveRo.Host.exe.
 bin=tests/LorveRo.Tests/bin/Release/net48

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
+using System.Text;
 using System.Xml;
 
 namespace LorveRoLib.Office
@@ -181,7 +182,10 @@ namespace LorveRoLib.Office
         {
             using (MemoryStream stream = new MemoryStream())
             {
-                document.Save(stream);
+                using (XmlWriter writer = XmlWriter.Create(stream, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
+                {
+                    document.Save(writer);
+                }
                 return stream.ToArray();
             }
         }

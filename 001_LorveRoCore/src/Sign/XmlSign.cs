@@ -34,7 +34,7 @@ namespace LorveRo.Core.Sign
             this.IncludeSignatureCertificate = true;
             this.RemoveWhitespaces = true;
 
-            X509Store store = new X509Store(StoreLocation.CurrentUser);
+            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadOnly);
             X509Certificate2Collection fcollection = store.Certificates.Find(X509FindType.FindBySerialNumber, serialCert, true);
             foreach (X509Certificate2 item in fcollection)
