@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using LorveRo.Host.Common;
@@ -120,6 +121,45 @@ namespace LorveRo.Tests
                 Assert.Equal("http://127.0.0.1:1/tsa", new PdfSignTemplate().GetTSAConfig());
                 File.WriteAllText(path, "<SignTSA><use>0</use><url>http://127.0.0.1:1/tsa</url></SignTSA>");
                 Assert.Equal("", new PdfSignTemplate().GetTSAConfig());
+            }
+            finally
+            {
+                File.WriteAllText(path, saved);
+            }
+        }
+
+        [Fact]
+        public void TemplateSavedInConfigIsListedAndUsedBySigningDialog()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "LorveRo", "config", "Template", "profile.xml");
+            string saved = File.ReadAllText(path);
+            try
+            {
+                PdfSignInfo_Sign request = new PdfSignInfo_Sign { FileData = PdfCheck.SamplePdf(), Page = 1, PX = 10, PY = 10, PW = 60, PH = 15, SignDate = "01-02-2026 10:00:00" };
+                PdfSignInfo_Sign answer = HostFixture.WithDialog(() => host.Post<PdfSignInfo_Sign>("api/lorvero/SignPdf", request), form =>
+                {
+                    MethodInfo openConfig = form.GetType().GetMethod("linkMauChuKy_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance);
+                    form.BeginInvoke(new Action(() => openConfig.Invoke(form, new object[] { null, null })));
+                    frm_Config config = HostFixture.WaitFor(() => Application.OpenForms.OfType<frm_Config>().FirstOrDefault(f => f.Visible));
+                    config.Invoke(new Action(() =>
+                    {
+                        HostFixture.Control<ComboBox>(config, "cbxTemplate").SelectedIndex = 0;
+                        HostFixture.Control<TextBox>(config, "txtNameTemplate").Text = "Mẫu kế toán";
+                        HostFixture.Control<CheckBox>(config, "checkDefaultTemplate").Checked = true;
+                    }));
+                    config.BeginInvoke(new Action(() => HostFixture.Control<Button>(config, "btnSaveTemplate").PerformClick()));
+                    Form message = HostFixture.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"));
+                    message.Invoke(new Action(() => message.Close()));
+                    config.Invoke(new Action(() => config.Close()));
+
+                    ComboBox templates = HostFixture.Control<ComboBox>(form, "cbxTemplate");
+                    HostFixture.WaitFor(() => (string)form.Invoke(new Func<string>(() => templates.Text)) == "Mẫu kế toán" ? templates : null);
+                    HostFixture.Approve(form, HostFixture.SignerName);
+                });
+                Assert.Equal(100, answer.Status);
+                PdfCheck.AssertSignedBy(answer.FileDataSigned, HostFixture.Signer);
+                Assert.True(PdfCheck.Shows(answer.FileDataSigned, "ketoan@example.com"));
+                Assert.Contains("Name=\"Mẫu kế toán\"", File.ReadAllText(path));
             }
             finally
             {
