@@ -26,13 +26,11 @@ namespace LorveRoLib.Pdf
 
     public enum PdfSignatureStandard
     {
-        Cades,
         Timestamp
     }
 
     public enum PadesLtvLevel
     {
-        None,
         IncludeRevocationCache
     }
 
