@@ -22,6 +22,10 @@ namespace LorveRo.Core
             {
                 throw;
             }
+            finally
+            {
+                store.Close();
+            }
             return listResult;
             
         }

@@ -52,13 +52,12 @@ namespace LorveRo.Core.Sign
 
             if (cert != null)
             {
+                string path = Path.GetTempPath();
+                string id = path + Guid.NewGuid().ToString();
+                string outputFiled = path + Guid.NewGuid().ToString();
 
                 try
                 {
-                    string path = Path.GetTempPath();
-                    string id = path + Guid.NewGuid().ToString();
-                    string outputFiled = path + Guid.NewGuid().ToString();
-
                     File.WriteAllBytes(id, Convert.FromBase64String(fileData));
 
                     OfficeSignature officeSignature = new OfficeSignature();
@@ -77,6 +76,8 @@ namespace LorveRo.Core.Sign
                 catch (Exception ex)
                 {
                     _logger.Error("Sign Office  Error 1: " + ex);
+                    File.Delete(id);
+                    File.Delete(outputFiled);
                     throw;
                 }
             }
@@ -90,13 +91,12 @@ namespace LorveRo.Core.Sign
 
         public string SignOfficeBase64(string fileData, X509Certificate2 x509, ref string message)
         {
+            string path = Path.GetTempPath();
+            string id = path + Guid.NewGuid().ToString();
+            string outputFiled = path + Guid.NewGuid().ToString();
 
             try
             {
-                string path = Path.GetTempPath();
-                string id = path + Guid.NewGuid().ToString();
-                string outputFiled = path + Guid.NewGuid().ToString();
-
                 File.WriteAllBytes(id, Convert.FromBase64String(fileData));
 
                 OfficeSignature officeSignature = new OfficeSignature();
@@ -113,6 +113,8 @@ namespace LorveRo.Core.Sign
             catch (Exception ex)
             {
                 _logger.Error("Sign Office  Error 2: " + ex);
+                File.Delete(id);
+                File.Delete(outputFiled);
                 throw;
             }
         }
@@ -187,6 +189,7 @@ namespace LorveRo.Core.Sign
                 catch (Exception ex)
                 {
                     _logger.Error("Sign Office Folder SolnoRex Error: " + ex);
+                    message = "Lỗi trong quá trình ký. Vui lòng thử lại: " + ex.Message;
                     return code;
                 }
             }

@@ -78,7 +78,7 @@ namespace LorveRo.Core.Sign
                             }
 
                         }
-                        pdfSig.HashAlgorithm = HashAlgorithm.SHA1;
+                        pdfSig.HashAlgorithm = HashAlgorithm.SHA256;
                         pdfSig.SignatureStandard = PdfSignatureStandard.Timestamp;
                         if (!String.IsNullOrEmpty(urlTimstamp))
                         {
@@ -108,7 +108,7 @@ namespace LorveRo.Core.Sign
                 {
                     message = "Không kiểm tra được tình trạng thu hồi chứng thư số";
                 }
-                else if (status == CertificateStatus.OCSPUnknown)
+                else
                 {
                     message = "Không tìm thấy thông tin kiểm tra trạng thái thu hồi chứng thư số";
                 }
@@ -247,7 +247,7 @@ namespace LorveRo.Core.Sign
                     code = 105;
                     message = "Không kiểm tra được tình trạng thu hồi chứng thư số";
                 }
-                else if (status == CertificateStatus.OCSPUnknown)
+                else
                 {
                     code = 106;
                     message = "Không tìm thấy thông tin kiểm tra trạng thái thu hồi chứng thư số";
@@ -317,7 +317,7 @@ namespace LorveRo.Core.Sign
                             }
 
                         }
-                        pdfSig.HashAlgorithm = HashAlgorithm.SHA1;
+                        pdfSig.HashAlgorithm = HashAlgorithm.SHA256;
                         pdfSig.SignatureStandard = PdfSignatureStandard.Timestamp;
                         if (!String.IsNullOrEmpty(urlTimstamp))
                         {
@@ -347,7 +347,7 @@ namespace LorveRo.Core.Sign
                 {
                     message = "Không kiểm tra được tình trạng thu hồi chứng thư số";
                 }
-                else if (status == CertificateStatus.OCSPUnknown)
+                else
                 {
                     message = "Không tìm thấy thông tin kiểm tra trạng thái thu hồi chứng thư số";
                 }

@@ -239,9 +239,9 @@ namespace LorveRo.Core.Sign
             }
             string verificationError = "";
             CertificateStatus validateStatus = DigitalCertificate.VerifyDigitalCertificate(cert, VerificationType.OnlyCheckCertificateExpire, ref verificationError);
-            if (validateStatus != CertificateStatus.Valid)
+            if (validateStatus == CertificateStatus.Valid)
                 validateStatus = DigitalCertificate.VerifyDigitalCertificate(cert, VerificationType.OnlyCheckCertificateRevocation, ref verificationError);
-            if (validateStatus != CertificateStatus.Valid)
+            if (validateStatus == CertificateStatus.Valid)
                 validateStatus = DigitalCertificate.VerifyDigitalCertificate(cert, VerificationType.FullCheckCertificateExpireAndRevocation, ref verificationError);
             if (validateStatus == CertificateStatus.Expired)
                 message = "Chứng thư số đã hết hạn";

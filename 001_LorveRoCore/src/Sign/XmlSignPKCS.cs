@@ -42,12 +42,12 @@ namespace LorveRo.Core.Sign
                 string VerificationError = "";
                 //Kiểm tra trạng thái chứng thư số
                 var validateStatus = DigitalCertificate.VerifyDigitalCertificate(item, VerificationType.OnlyCheckCertificateExpire, ref VerificationError);
-                // The checks escalate from expiry only, to revocation only, to a full check. The
-                // first Valid result skips the rest, and the last non-Valid status picks the
-                // message below.
-                if (validateStatus != CertificateStatus.Valid)
+                // The checks escalate from expiry only, to revocation only, to a full check. Each
+                // later check runs only while the earlier ones are Valid, and the first non-Valid
+                // status picks the message below.
+                if (validateStatus == CertificateStatus.Valid)
                     validateStatus = DigitalCertificate.VerifyDigitalCertificate(item, VerificationType.OnlyCheckCertificateRevocation, ref VerificationError);
-                if (validateStatus != CertificateStatus.Valid)
+                if (validateStatus == CertificateStatus.Valid)
                     validateStatus = DigitalCertificate.VerifyDigitalCertificate(item, VerificationType.FullCheckCertificateExpireAndRevocation, ref VerificationError);
                 if (validateStatus == CertificateStatus.Valid)
                 {
@@ -56,12 +56,15 @@ namespace LorveRo.Core.Sign
 
                         #region Ký văn bản
 
-                        // Runs only when no alg was passed and the certificate itself is
-                        // sha256RSA. .NET 4.5 does not map the rsa-sha256 URI by default, so
-                        // SignedXml needs this registration.
+                        // With no alg passed, a sha256RSA certificate signs with SHA256. .NET 4.5
+                        // does not map the rsa-sha256 URI by default, so SignedXml needs this
+                        // registration whenever SHA256 is used.
                         if (string.IsNullOrEmpty(alg) && item.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
                         {
                             alg = "SHA256";
+                        }
+                        if (alg == "SHA256")
+                        {
                             CryptoConfig.AddAlgorithm(typeof(RSAPKCS1SHA256SignatureDescription),
                                     new string[] { "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256" });
                         }

@@ -448,7 +448,7 @@ namespace LorveRo.Host.API
                             var resToken = LogingServer.Login();
                             if (!String.IsNullOrEmpty(resToken.token))
                             {
-                                string url_api = "api/cyberbill/signxmltt78";
+                                string url_api = "api/cyberbill/signxmlmtt";
                                 string datetime = DateTime.Now.ToString();
                                 nInfoCertificate nInfo = new nInfoCertificate();
                                 string uID = nInfo.fX509GetUID(certSign);

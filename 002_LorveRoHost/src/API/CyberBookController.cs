@@ -142,7 +142,7 @@ namespace LorveRo.Host.API
                         PdfSign pdfSign = new PdfSign();
 
                         signinfo.Status = FileStatus.New;
-                        signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, textSignature, signinfo.FieldName, signinfo.SignDate,
+                        signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, textSignature, signinfo.FieldName, _SignDate,
                             Base64Images, signinfo.SignTemplate, "", signinfo.Page, signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH
                             , signinfo.SignatureBorder, signinfo.SignatureTextColor, signinfo.FontSize, algorsigner, ref err, ref errcode);
                         if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
@@ -154,12 +154,13 @@ namespace LorveRo.Host.API
                         else if (err.Contains("Invalid algorithm specified"))
                         {
                             algorsigner = "SHA1RSA";
-                            signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, textSignature, signinfo.FieldName, signinfo.SignDate,
+                            signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, textSignature, signinfo.FieldName, _SignDate,
                               Base64Images, signinfo.SignTemplate, "", signinfo.Page, signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH
                               , signinfo.SignatureBorder, signinfo.SignatureTextColor, signinfo.FontSize, algorsigner, ref err, ref errcode);
                             if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                             {
                                 signinfo.Status = 100;
+                                signinfo.Description = "Success";
                                 signinfo.ErrorDetail = "";
                                 return signinfo;
                             }

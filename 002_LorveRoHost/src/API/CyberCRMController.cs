@@ -51,7 +51,9 @@ namespace LorveRo.Host.API
                 form.Cert = new X509Certificate2();
                 form.TemplatePDF = new TemplatePDF();
                 form.TopMost = true;
-                if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                System.Windows.Forms.DialogResult dialogResult = form.ShowDialog();
+                form.Dispose();
+                if (dialogResult == System.Windows.Forms.DialogResult.OK)
                 {
                     Certs = form.Cert;
                     TemplatePDF = form.TemplatePDF;
@@ -173,6 +175,7 @@ namespace LorveRo.Host.API
                         X509Certificate2 Cert = LorveRo.Core.Common.DigitalCertificateInfo.GetCert(signinfo.CertSerial);
                         Certs = Cert;
                         TemplatePDF = form.TemplatePDF;
+                        form.Dispose();
 
                         PdfSignTemplate pdfSignTemplate = new PdfSignTemplate();
 

@@ -57,7 +57,8 @@ namespace LorveRo.Host.API
             if (string.IsNullOrEmpty(Mst))
                 certFiltereds = store.Certificates.Find(X509FindType.FindByIssuerName, "", false);
             else
-                certFiltereds = store.Certificates.Find(X509FindType.FindByIssuerName, "", false);
+                certFiltereds = store.Certificates.Find(X509FindType.FindBySubjectName, Mst, false);
+            store.Close();
 
             X509Certificate2Enumerator enumerator = certFiltereds.GetEnumerator();
             while (enumerator.MoveNext())
@@ -277,7 +278,7 @@ namespace LorveRo.Host.API
                                 }
                             }
                             catch { continue; }
-
+                            break;
                         }
                         else
                         {
@@ -389,6 +390,11 @@ namespace LorveRo.Host.API
                         }
                     }
 
+                }
+                else
+                {
+                    signinfo.Status = FileStatus.Error;
+                    signinfo.ErrorDetail = "Không tìm thấy chứng thư số.";
                 }
             }
             catch (Exception ex)

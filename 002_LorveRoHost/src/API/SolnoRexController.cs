@@ -117,7 +117,8 @@ namespace LorveRo.Host.API
                     {
                         signinfo.Status = FileStatus.New;
                         signinfo.FilePathSave = xmlsign.SignLinkXmlFile(signinfo?.FilePath, signinfo.FilePathSave, signinfo.NodeId, ref ErrorDetail);
-                        signinfo.Status = FileStatus.Signed;
+                        signinfo.Status = signinfo.FilePathSave != null ? FileStatus.Signed : FileStatus.Error;
+                        signinfo.ErrorDetail = ErrorDetail;
                     }
                     else
                     {
@@ -131,6 +132,12 @@ namespace LorveRo.Host.API
                     {
                         signinfo.Status = FileStatus.New;
                         signinfo.FileData = xmlsign.SignXmlFile(signinfo?.FileData, signinfo?.NodeId, ref ErrorDetail, ref pCertSign);
+                        if (signinfo.FileData == null)
+                        {
+                            signinfo.Status = FileStatus.Error;
+                            signinfo.ErrorDetail = ErrorDetail;
+                            return signinfo;
+                        }
                         signinfo.Status = FileStatus.Signed;
 
                         // tracking
@@ -564,8 +571,14 @@ namespace LorveRo.Host.API
                     if (signinfo?.FilePath != null)
                     {
                         signinfo.Status = FileStatus.New;
-                        signinfo.FilePath = officesign.SignOfficeLink(signinfo?.FilePath, signinfo.FilePathSave, ref ErrorDetail);
-                        signinfo.Status = FileStatus.Signed;
+                        signinfo.FilePathSave = officesign.SignOfficeLink(signinfo?.FilePath, signinfo.FilePathSave, ref ErrorDetail);
+                        signinfo.Status = signinfo.FilePathSave != null ? FileStatus.Signed : FileStatus.Error;
+                        signinfo.ErrorDetail = ErrorDetail;
+                    }
+                    else
+                    {
+                        signinfo.Status = FileStatus.Error;
+                        signinfo.ErrorDetail = "Không tìm thấy đường dẫn file ký";
                     }
                 }
                 else if (signinfo?.FileType == 2)
@@ -574,6 +587,12 @@ namespace LorveRo.Host.API
                     {
                         signinfo.Status = FileStatus.New;
                         signinfo.FileData = officesign.SignOfficeBase64(signinfo?.FileData, ref ErrorDetail, ref pCertSign);
+                        if (signinfo.FileData == null)
+                        {
+                            signinfo.Status = FileStatus.Error;
+                            signinfo.ErrorDetail = ErrorDetail;
+                            return signinfo;
+                        }
                         signinfo.Status = FileStatus.Signed;
 
                         // tracking
@@ -604,6 +623,11 @@ namespace LorveRo.Host.API
                         catch
                         {
                         }
+                    }
+                    else
+                    {
+                        signinfo.Status = FileStatus.Error;
+                        signinfo.ErrorDetail = "Không có dữ liệu ký";
                     }
                 }
                 else if (signinfo?.FileType == 3)

@@ -68,10 +68,10 @@ namespace LorveRo.Host.Common
                 // Get new name
                 string NewFileName = System.IO.Path.GetFileName(FileName);
                 // Parse the full path of output file
-                string FullName = System.IO.Path.Combine(System.DateTime.Now.ToString("HHmm") + "signed_" + NewFileName);
-                // Combine with a single argument adds no folder, so the name resolves against the
-                // current working directory. Example: FilePath "C:\in\a.xml" at 14:05 gives
-                // "1405signed_a.xml". The same name within one minute overwrites the earlier file.
+                string FullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.FilePath), System.DateTime.Now.ToString("HHmm") + "signed_" + NewFileName);
+                // The file goes beside FilePath. Example: FilePath "C:\in\a.xml" at 14:05 gives
+                // "C:\in\1405signed_a.xml". The same name within one minute overwrites the earlier
+                // file.
                 if (this.Save(FullName) == true)
                     return true;
             }

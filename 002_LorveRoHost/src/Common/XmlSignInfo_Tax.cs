@@ -58,8 +58,8 @@ namespace LorveRo.Host.Common
         }
 
         /// <summary>
-        /// Unlike OfficeSignInfo_Tax, the name is taken from FilePathSave, but its folder is
-        /// dropped. The file lands in the working directory as HHmm + "signed_" + name.
+        /// Unlike OfficeSignInfo_Tax, the name is taken from FilePathSave. The file is written in
+        /// FilePathSave's folder as HHmm + "signed_" + name.
         /// </summary>
         internal bool Save()
         {
@@ -70,9 +70,8 @@ namespace LorveRo.Host.Common
                 // Get new name
                 string NewFileName = System.IO.Path.GetFileName(FileName);
                 // Parse the full path of output file
-                string FullName = System.IO.Path.Combine(System.DateTime.Now.ToString("HHmm") + "signed_" + NewFileName);
-                // Combine with one argument is a no-op, so saves made in the same minute with the
-                // same name overwrite each other.
+                string FullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.FilePathSave), System.DateTime.Now.ToString("HHmm") + "signed_" + NewFileName);
+                // Saves made in the same minute with the same name overwrite each other.
                 if (this.Save(FullName) == true)
                     return true;
             }

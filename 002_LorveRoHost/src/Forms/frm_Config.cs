@@ -51,8 +51,9 @@ namespace LorveRo.Host.Forms
             using (var ms = new MemoryStream(bytes))
             {
                 // The built-in default logo is shown whenever no stored image applies: at load,
-                // for a new template, and after a delete.
-                picLogoTemplate.Image = Image.FromStream(ms);
+                // for a new template, and after a delete. GDI+ needs the source stream for the
+                // whole life of an image, so the picture box gets a copy.
+                picLogoTemplate.Image = new Bitmap(Image.FromStream(ms));
             }
         }
 
@@ -226,7 +227,7 @@ namespace LorveRo.Host.Forms
                                     // This EXIF data is now invalid and should be removed.
                                     image.RemovePropertyItem(274);
                                 }
-                                picLogoTemplate.Image = image;
+                                picLogoTemplate.Image = new Bitmap(image);
                             }
                         }
 
@@ -350,6 +351,7 @@ namespace LorveRo.Host.Forms
                         // current position and is saved with the template.
                         LabelSignTemplate.lblNhan_ChucVu = "Chức vụ: " + _AddPosition.ChucVu;
                         chucVu = _AddPosition.ChucVu;
+                        _AddPosition.Dispose();
                         lblThongTin.Text = lblThongTin.Text + Environment.NewLine + LabelSignTemplate.lblNhan_ChucVu;
                         countLine++;
                     }
@@ -617,7 +619,8 @@ _logger.Error(exx);
         private void picLogoTemplate_Click(object sender, EventArgs e)
         {
             // OpenFileDialog needs a single-threaded apartment, so the dialog runs on its own STA
-            // thread.
+            // thread. The chosen picture is shown from this thread once that one ends.
+            Image chosen = null;
             var thread = new Thread(() =>
             {
                 OpenFileDialog fileDialog = new OpenFileDialog();
@@ -665,13 +668,19 @@ _logger.Error(exx);
                     // This EXIF data is now invalid and should be removed.
                     img.RemovePropertyItem(274);
                 }
-                picLogoTemplate.Image = img;
+                chosen = img;
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             // Join blocks the form until the dialog closes, so the click handler returns only
             // after the picture is chosen or the dialog is cancelled.
             thread.Join();
+            if (chosen != null)
+            {
+                Image previous = picLogoTemplate.Image;
+                picLogoTemplate.Image = chosen;
+                previous?.Dispose();
+            }
         }
 
         private void checkCKToChuc_CheckedChanged(object sender, EventArgs e)
@@ -748,6 +757,15 @@ _logger.Error(exx);
                 // First throws when no template has this name. The catch turns that into a
                 // message, and the file is left unchanged.
                 XElement templateCurrent = xml.Descendants("Template").Where(x => x.Attribute("Name").Value == nameTemplate).First();
+                // DefaultTemplate is a position: it is cleared when the default itself goes, and
+                // moves up by one when a template before it goes.
+                XElement signerProfile = xml.Descendants("SignerProfile").Single();
+                int deletedIndex = xml.Descendants("Template").ToList().IndexOf(templateCurrent);
+                int defaultIndex = int.Parse(signerProfile.Attribute("DefaultTemplate").Value);
+                if (defaultIndex >= deletedIndex)
+                {
+                    signerProfile.Attribute("DefaultTemplate").Value = (defaultIndex == deletedIndex ? -1 : defaultIndex - 1).ToString();
+                }
                 templateCurrent.Remove();
                 xml.Save(filePath);
                 // Clearing both texts before reloading the list leaves nothing selected. The form
@@ -881,8 +899,14 @@ _logger.Error(exx);
                         }
                         else
                         {
+                            // Only this template's own default mark is cleared; another
+                            // template's stays.
                             XElement signerProfile = xmlTemp.Descendants("SignerProfile").Single();
-                            signerProfile.Attribute("DefaultTemplate").Value = "-1";
+                            var templateIndex = xmlTemp.Descendants("Template").ToList().IndexOf(subTemplate);
+                            if (signerProfile.Attribute("DefaultTemplate").Value == templateIndex.ToString())
+                            {
+                                signerProfile.Attribute("DefaultTemplate").Value = "-1";
+                            }
                         }
                         xmlTemp.Save(filePath);
                         loadNameTemplate();
@@ -967,13 +991,15 @@ _logger.Error(exx);
             // stored.
             if (img != null)
             {
-                Bitmap bmp = new Bitmap(img);
-                MemoryStream ms = new MemoryStream();
-                // The picture is always re-encoded as PNG, whatever format it was loaded from,
-                // before it is turned into Base64.
-                bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                byte[] bitmapData = ms.ToArray();
-                tempalte.Base64Images = Convert.ToBase64String(bitmapData);
+                using (Bitmap bmp = new Bitmap(img))
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    // The picture is always re-encoded as PNG, whatever format it was loaded from,
+                    // before it is turned into Base64.
+                    bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    byte[] bitmapData = ms.ToArray();
+                    tempalte.Base64Images = Convert.ToBase64String(bitmapData);
+                }
             }
             else
             {
@@ -1046,11 +1072,13 @@ _logger.Error(exx);
             // leaves Base64Images empty, which the caller reads as "keep the old image".
             if (img != null)
             {
-                Bitmap bmp = new Bitmap(img);
-                MemoryStream ms = new MemoryStream();
-                bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                byte[] bitmapData = ms.ToArray();
-                tempalte.Base64Images = Convert.ToBase64String(bitmapData);
+                using (Bitmap bmp = new Bitmap(img))
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    byte[] bitmapData = ms.ToArray();
+                    tempalte.Base64Images = Convert.ToBase64String(bitmapData);
+                }
             }
             return tempalte;
         }

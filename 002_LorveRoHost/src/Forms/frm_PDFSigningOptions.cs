@@ -170,19 +170,15 @@ namespace LorveRo.Host.Forms
 
 
                 // Assigned before the worker starts, because DoWork and RunWorkerCompleted read
-                // this field rather than taking it as an argument.
+                // this field rather than taking it as an argument. Signing stays off until this
+                // certificate has been checked.
                 selectedCert = signingCerts[comboBoxCertificates.SelectedIndex];
-                // If a check is still running, it is only asked to cancel; no new check starts for
-                // this selection. DoWork does not look at CancellationPending, so the running
-                // check still finishes and its completion handler shows the preview for the
-                // current selectedCert.
-                if (backgroundWorker1.IsBusy)
+                btnAproove.Enabled = false;
+                picLoading.Visible = true;
+                // A check that is still running checks selectedCert again before it ends, so its
+                // completion handler shows the preview for the current selectedCert.
+                if (!backgroundWorker1.IsBusy)
                 {
-                    backgroundWorker1.CancelAsync();
-                }
-                else
-                {
-                    picLoading.Visible = true;
                     backgroundWorker1.RunWorkerAsync();
                 }
             }
@@ -257,15 +253,16 @@ namespace LorveRo.Host.Forms
                     // meothodCheck always describes the last method tried.
                     CertificateStatus result_CheckOCSP = LorveRoLib.Certificates.DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.OCSP, ref errorstring);
                     meothodCheck = "OCSP : " + errorstring;
-                    if (result_CheckOCSP != CertificateStatus.VALID)
+                    if (result_CheckOCSP != CertificateStatus.VALID && result_CheckOCSP != CertificateStatus.REVOKED)
                     {
                         result_CheckOCSP = LorveRoLib.Certificates.DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.CRL, ref errorstring);
                         meothodCheck = "CRL : " + errorstring;
                     }
-                    if (result_CheckOCSP != CertificateStatus.VALID)
+                    if (result_CheckOCSP != CertificateStatus.VALID && result_CheckOCSP != CertificateStatus.REVOKED)
                     {
                         // When this fallback returns VALID, revocation was never confirmed. That
-                        // is why the message and the orange color change here.
+                        // is why the message and the orange color change here. A certificate that
+                        // OCSP or CRL reports revoked never reaches it.
                         result_CheckOCSP = LorveRoLib.Certificates.DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.LocalTime, ref errorstring);
                         messValid = "Tình trạng: Chứng thư số có thời gian hợp lệ. Không kiểm tra được tình trạng thu hồi CTS thông qua OCSP và CRL";
                         colorValid = Color.Orange;
@@ -273,7 +270,7 @@ namespace LorveRo.Host.Forms
                     }
                     if (result_CheckOCSP == CertificateStatus.VALID)
                     {
-                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = messValid; labelStatusCertificates.ForeColor = colorValid; btnAproove.Enabled = true; this.lblMethod.Text = meothodCheck; }));
+                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = messValid; labelStatusCertificates.ForeColor = colorValid; btnAproove.Enabled = x509 == selectedCert; this.lblMethod.Text = meothodCheck; }));
                     }
                     else if (result_CheckOCSP == CertificateStatus.EXPIRED)
                     {
@@ -285,9 +282,7 @@ namespace LorveRo.Host.Forms
                     }
                     else if (result_CheckOCSP == CertificateStatus.INVALID)
                     {
-                        // INVALID sets no value for btnAproove, so the button keeps whatever state
-                        // it had before this check.
-                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số."; this.lblMethod.Text = meothodCheck; }));
+                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số."; this.lblMethod.Text = meothodCheck; btnAproove.Enabled = false; }));
                     }
                     else if (result_CheckOCSP == CertificateStatus.Unknowned)
                     {
@@ -302,13 +297,18 @@ namespace LorveRo.Host.Forms
         }
 
         /// <summary>
-        /// ReportProgress(100) marks the end of the check. ProgressChanged hides the spinner unless
-        /// a cancel request is pending.
+        /// Checks again while the selection changed during a check. ReportProgress(100) marks the
+        /// end of the check, and ProgressChanged hides the spinner.
         /// </summary>
         private void backgroundWorker1_DoWork(object sender,
            DoWorkEventArgs e)
         {
-            checkCertificate(selectedCert);
+            X509Certificate2 checkedCert;
+            do
+            {
+                checkedCert = selectedCert;
+                checkCertificate(checkedCert);
+            } while (checkedCert != selectedCert);
             backgroundWorker1.ReportProgress(100);
         }
         /// <summary>
@@ -336,10 +336,20 @@ namespace LorveRo.Host.Forms
             //check and show
             labelStatusCertificates.Visible = true;
             this.lblMethod.Visible = true;
-            // If the template file cannot be read, LoadContentTemplate returns null, and ShowLabel
-            // then throws when it reads temp.Name.
+            if (e.Error != null)
+            {
+                _logger.Error(e.Error);
+                picLoading.Visible = false;
+                labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số.";
+                btnAproove.Enabled = false;
+            }
+            // If the template file cannot be read, LoadContentTemplate returns null, and the
+            // preview keeps its previous text.
             TemplatePDF tempcheck = LoadContentTemplate(this.cbxTemplate.Text);
-            ShowLabel(tempcheck, selectedCert);
+            if (tempcheck != null)
+            {
+                ShowLabel(tempcheck, selectedCert);
+            }
         }
         /// <summary>
         /// Reads the named template from the XML file under the user's ApplicationData folder. When
@@ -590,9 +600,9 @@ namespace LorveRo.Host.Forms
 
                     using (System.IO.MemoryStream streamBitmap = new System.IO.MemoryStream(bitmapData))
                     {
-                        // The stream is disposed right after Image.FromStream. GDI+ may need the
-                        // stream to stay open for the whole life of the image.
-                        picLogoTemplate.Image = Image.FromStream(streamBitmap);
+                        // GDI+ needs the source stream for the whole life of an image, so the
+                        // preview gets a copy that does not depend on the disposed stream.
+                        picLogoTemplate.Image = new Bitmap(Image.FromStream(streamBitmap));
                     }
                 }
             }
@@ -771,7 +781,7 @@ namespace LorveRo.Host.Forms
 
                     using (System.IO.MemoryStream streamBitmap = new System.IO.MemoryStream(bitmapData))
                     {
-                        picLogoTemplate.Image = Image.FromStream(streamBitmap);
+                        picLogoTemplate.Image = new Bitmap(Image.FromStream(streamBitmap));
                     }
                 }
             }

@@ -221,20 +221,15 @@ namespace LorveRo.Host.Forms
                 lblInfoSignature.Visible = true;
                 labelStatusCertificates.ForeColor = Color.Red;
                 // The worker reads selectedCert on another thread, so it has to be set before
-                // RunWorkerAsync starts.
+                // RunWorkerAsync starts. Approval stays off until this certificate is checked.
                 selectedCert = signingCerts[comboBoxCertificates.SelectedIndex];
+                btnAproove.Enabled = false;
+                picLoading.Visible = true;
 
-                // While a check is already running, a new selection only asks for cancellation and
-                // does not start another check. DoWork never reads CancellationPending, so the
-                // running check completes for the earlier certificate. Its result then sits on
-                // screen until the user selects again.
-                if (backgroundWorker1.IsBusy)
+                // While a check is already running, it checks selectedCert again before it ends,
+                // so the result on screen is for the current selection.
+                if (!backgroundWorker1.IsBusy)
                 {
-                    backgroundWorker1.CancelAsync();
-                }
-                else
-                {
-                    picLoading.Visible = true;
                     backgroundWorker1.RunWorkerAsync();
 
                 }
@@ -270,12 +265,13 @@ namespace LorveRo.Host.Forms
         }
 
         /// <summary>
-        /// Reloading clears the combo and rebuilds signingCerts. btnAproove is not reset here, so
-        /// it keeps whatever state the last check left it in.
+        /// Reloading clears the combo and rebuilds signingCerts, so approval is off until a
+        /// certificate is picked and checked again.
         /// </summary>
         private void picRefresh_Click(object sender, EventArgs e)
         {
             LoadCertificates(false);
+            btnAproove.Enabled = false;
         }
 
         public string responeMethod = "";
@@ -347,16 +343,16 @@ namespace LorveRo.Host.Forms
                     }
 
 
-                    // Only the Valid branch turns approval on. The CouldNotCheckRevocationStatus
-                    // branch leaves the button as it was, and OCSPNotSupported matches no branch
-                    // here, so it leaves the label and the button untouched.
+                    // Only the Valid branch turns approval on, and only for the certificate still
+                    // selected. The selection turned it off before the check, and OCSPNotSupported
+                    // matches no branch here, so it leaves the label untouched.
                     if (res1 == CertificateStatus.Valid)
                     {
                         labelStatusCertificates.Invoke(new Action(() =>
                         {
                             labelStatusCertificates.Text = messValid;
                             labelStatusCertificates.ForeColor = colorValid;
-                            btnAproove.Enabled = true;
+                            btnAproove.Enabled = x509 == selectedCert;
                             lblMethod.Text = "Phương thức kiểm tra: " + meothodCheck;
                         }
                         ));
@@ -418,15 +414,20 @@ namespace LorveRo.Host.Forms
         /// </summary>
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
-
-            checkCertificate(selectedCert);
+            // Checks again while the selection changed during a check.
+            X509Certificate2 checkedCert;
+            do
+            {
+                checkedCert = selectedCert;
+                checkCertificate(checkedCert);
+            } while (checkedCert != selectedCert);
             backgroundWorker1.ReportProgress(100);
         }
 
         private void backgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            // If another selection asked for cancellation while this check ran, the icon stays
-            // visible. The next selection starts a new check only once this worker is idle.
+            // Nothing asks the worker to cancel, so the icon hides once the current selection is
+            // checked.
             if (!backgroundWorker1.CancellationPending)
             {
                 picLoading.Visible = false;
@@ -441,6 +442,13 @@ namespace LorveRo.Host.Forms
         {
             labelStatusCertificates.Visible = true;
             lblMethod.Visible = true;
+            if (e.Error != null)
+            {
+                _logger.Error(e.Error);
+                picLoading.Visible = false;
+                labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số.";
+                btnAproove.Enabled = false;
+            }
 
         }
 
