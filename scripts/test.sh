@@ -11,6 +11,10 @@ for name in signer expired; do
 done
 cert-sync --quiet --user tests/data/issuer.pem
 certmgr -add -crl CA tests/data/issuer.crl > /dev/null
+# A certificate (no key) that its own test CA lists as revoked.
+certmgr -add -c My tests/data/revoked.cer > /dev/null
+cert-sync --quiet --user tests/data/revoking-issuer.pem
+certmgr -add -crl CA tests/data/revoking-issuer.crl > /dev/null
 # Mono keeps new X509Store(StoreLocation.CurrentUser), the store "MY", apart from "My".
 ln -s My "$XDG_CONFIG_HOME/.mono/certs/MY"
 # The runner goes beside the tests, so that the program's folder (Application.ExecutablePath)

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using LorveRo.Host.Common;
@@ -46,7 +47,7 @@ namespace LorveRo.Tests
         {
             string json = host.Get<string>("api/cyberbook/GetCertStore?mst=");
             List<CertificateInfoRA> list = JsonConvert.DeserializeObject<List<CertificateInfoRA>>(json);
-            Assert.Equal(new[] { HostFixture.Serial, HostFixture.ExpiredSerial }, list.Select(c => c.Serial).OrderBy(s => s));
+            Assert.Equal(new[] { HostFixture.Serial, HostFixture.ExpiredSerial, HostFixture.RevokedSerial }, list.Select(c => c.Serial).OrderBy(s => s));
         }
 
         [Fact]
@@ -95,6 +96,27 @@ namespace LorveRo.Tests
         }
 
         [Fact]
+        public void RevokedCertificateKeepsSigningDisabled()
+        {
+            PdfSignInfo_Sign request = new PdfSignInfo_Sign { FileData = PdfCheck.SamplePdf(), Page = 1, PX = 10, PY = 10, PW = 40, PH = 12 };
+            PdfSignInfo_Sign answer = HostFixture.WithDialog(() => host.Post<PdfSignInfo_Sign>("api/lorvero/SignPdf", request), form =>
+            {
+                try
+                {
+                    Button approve = HostFixture.Choose(form, "Le Van Thu Hoi");
+                    Label status = HostFixture.Control<Label>(form, "labelStatusCertificates");
+                    HostFixture.WaitFor(() => (string)form.Invoke(new Func<string>(() => status.Text)) == "Tình trạng: Chứng thư số đã bị thu hồi" ? status : null);
+                    Assert.False((bool)form.Invoke(new Func<bool>(() => approve.Enabled)));
+                }
+                finally
+                {
+                    form.Invoke(new Action(() => form.Close()));
+                }
+            });
+            Assert.Null(answer.FileDataSigned);
+        }
+
+        [Fact]
         public void TextSignatureFollowsTheTemplate()
         {
             PdfSignTemplate template = new PdfSignTemplate();
@@ -124,6 +146,37 @@ namespace LorveRo.Tests
             }
             finally
             {
+                File.WriteAllText(path, saved);
+            }
+        }
+
+        [Fact]
+        public void ConfigKeepsTheDefaultWhenAnotherTemplateIsSavedOrDeleted()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "LorveRo", "config", "Template", "profile.xml");
+            string saved = File.ReadAllText(path);
+            frm_Config config = null;
+            try
+            {
+                string template = "<Template Name=\"{0}\" AppearanceMode=\"2\" OrgProfile=\"0\" SLabel=\"1\" SEmail=\"0\" SOrg=\"0\" SUnit=\"0\" STime=\"0\"><Position /><Base64Images /></Template>";
+                File.WriteAllText(path, "<SignerProfile DefaultTemplate=\"1\">" + string.Concat(new[] { "Mẫu A", "Mẫu B", "Mẫu C" }.Select(name => string.Format(template, name))) + "</SignerProfile>");
+                Task.Run(() => new frm_Config().ShowDialog());
+                config = HostFixture.WaitFor(() => Application.OpenForms.OfType<frm_Config>().FirstOrDefault(f => f.Visible));
+                Action<int, string> press = (index, button) =>
+                {
+                    config.Invoke(new Action(() => HostFixture.Control<ComboBox>(config, "cbxTemplate").SelectedIndex = index));
+                    config.BeginInvoke(new Action(() => HostFixture.Control<Button>(config, button).PerformClick()));
+                    Form message = HostFixture.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"));
+                    message.Invoke(new Action(() => message.Close()));
+                };
+                press(3, "btnSaveTemplate");
+                Assert.Equal("1", XDocument.Load(path).Root.Attribute("DefaultTemplate").Value);
+                press(1, "btnDeleteTemplate");
+                Assert.Equal("0", XDocument.Load(path).Root.Attribute("DefaultTemplate").Value);
+            }
+            finally
+            {
+                config?.Invoke(new Action(() => config.Close()));
                 File.WriteAllText(path, saved);
             }
         }

@@ -28,6 +28,7 @@ namespace LorveRo.Tests
     {
         public const string Serial = "5A11E0A1";
         public const string ExpiredSerial = "5A11E0A2";
+        public const string RevokedSerial = "5A11E0A3";
         public const string SignerName = "Nguyen Van An";
 
         private readonly IDisposable host = Program.StartHost();

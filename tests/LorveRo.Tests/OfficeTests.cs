@@ -105,7 +105,8 @@ namespace LorveRo.Tests
             File.WriteAllBytes(Path.Combine(folder, "to-khai.docx"), SampleDocx());
             answer = host.Post<OfficeSignInfo_Tax>("api/solnorex/SignOffice", new OfficeSignInfo_Tax { FileType = 1, FilePath = Path.Combine(folder, "to-khai.docx"), FilePathSave = saveFolder, CertSerial = HostFixture.Serial });
             Assert.Equal(FileStatus.Signed, answer.Status);
-            Assert.StartsWith(Path.Combine(saveFolder, "to-khai_"), answer.FilePath.Replace('\\', '/'));
+            Assert.StartsWith(Path.Combine(saveFolder, "to-khai_"), answer.FilePathSave.Replace('\\', '/'));
+            Assert.Equal(Path.Combine(folder, "to-khai.docx"), answer.FilePath);
             AssertSigned(File.ReadAllBytes(Directory.GetFiles(saveFolder).Single()));
 
             Directory.CreateDirectory(Path.Combine(folder, "thang12"));
@@ -132,6 +133,10 @@ namespace LorveRo.Tests
             OfficeSignInfo_Tax answer = host.Post<OfficeSignInfo_Tax>("api/solnorex/SignOffice", new OfficeSignInfo_Tax { FileType = 3, FilePath = HostFixture.TempFolder(), CertSerial = HostFixture.Serial });
             Assert.Equal("Không tìm thấy file Xml trong thư mục", answer.ErrorDetail);
             Assert.NotEqual(FileStatus.Signed, answer.Status);
+
+            answer = host.Post<OfficeSignInfo_Tax>("api/solnorex/SignOffice", new OfficeSignInfo_Tax { FileType = 1, FilePath = "to-khai.docx", CertSerial = "0BADBAD0" });
+            Assert.Equal(FileStatus.Error, answer.Status);
+            Assert.Equal("Không tìm thấy chứng thư số. Vui lòng kiểm tra lại", answer.ErrorDetail);
 
             OfficeSignInfo_Sign missing = host.Post<OfficeSignInfo_Sign>("api/lorvotor/SignOffice", new OfficeSignInfo_Sign { CertSerial = HostFixture.Serial });
             Assert.Equal(FileStatus.Error, missing.Status);

@@ -28,8 +28,8 @@ namespace LorveRo.Tests
         }
 
         /// <summary>
-        /// Checks that the last signature field holds a detached CMS signature by cert over the
-        /// signed byte range, and returns the field name.
+        /// Checks that the last signature field holds a detached SHA-256 CMS signature by cert over
+        /// the signed byte range, and returns the field name.
         /// </summary>
         public static string AssertSignedBy(string base64, X509Certificate2 cert)
         {
@@ -46,6 +46,7 @@ namespace LorveRo.Tests
             CmsSignedData cms = new CmsSignedData(new CmsProcessableByteArray(signedBytes.ToArray()), signature.GetAsString(PdfName.Contents).GetOriginalBytes());
             SignerInformation signer = cms.GetSignerInfos().GetSigners().Single();
             Assert.True(signer.Verify(DotNetUtilities.FromX509Certificate(cert)));
+            Assert.Equal("2.16.840.1.101.3.4.2.1", signer.DigestAlgOid);
             return name;
         }
 

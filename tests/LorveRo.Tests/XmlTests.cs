@@ -234,5 +234,17 @@ namespace LorveRo.Tests
                 Assert.Equal("Không tìm thấy chứng thư số. Vui lòng kiểm tra lại", answer.Message);
             }
         }
+
+        [Fact]
+        public void RevokedCertificateIsRefusedForXml()
+        {
+            XmlSignInfo_Bill78 invoice = host.Post<XmlSignInfo_Bill78>("api/cyberbill/SignXmlTT78", new XmlSignInfo_Bill78 { CertSerial = HostFixture.RevokedSerial, XmlData = Encode(Invoice78), SignDate = signDate, TagSign = "DLHDon", TagSigner = "NBan" });
+            Assert.Equal(FileStatus.Error, invoice.Status);
+            Assert.Equal("Chứng thư số đã bị thu hồi", invoice.Message);
+
+            XmlSignInfo_Tax tax = host.Post<XmlSignInfo_Tax>("api/solnorex/SignXml", new XmlSignInfo_Tax { CertSerial = HostFixture.RevokedSerial, FileType = 2, FileData = Encode(TaxReturn) });
+            Assert.Equal(FileStatus.Error, tax.Status);
+            Assert.Equal("Chứng thư số đã bị thu hồi", tax.ErrorDetail);
+        }
     }
 }
