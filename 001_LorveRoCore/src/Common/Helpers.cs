@@ -50,13 +50,20 @@ namespace LorveRo.Core.Common
             drawing.Save();
 
             textBrush.Dispose();
+            stringFormat.Dispose();
             drawing.Dispose();
             
 
             // PNG keeps the alpha channel, so the cleared transparent background survives the
             // save.
-            img.Save(path, ImageFormat.Png);
-            img.Dispose();
+            try
+            {
+                img.Save(path, ImageFormat.Png);
+            }
+            finally
+            {
+                img.Dispose();
+            }
         }
 
     }

@@ -333,6 +333,7 @@ namespace LorveRo.Host.API
         [AcceptVerbs("GET", "POST")]
         public Common.OfficeSignInfo_Sign SignOffice([FromBody]OfficeSignInfo_Sign signinfo)
         {
+            signinfo = signinfo ?? new OfficeSignInfo_Sign();
             if (signinfo?.FileData == null)
             {
                 signinfo.Status = FileStatus.Error;

@@ -100,6 +100,7 @@ namespace LorveRo.Host.API
         [AcceptVerbs("GET", "POST")]
         public XmlSignInfo_Tax SignXml([FromBody] XmlSignInfo_Tax signinfo)
         {
+            signinfo = signinfo ?? new XmlSignInfo_Tax();
             try
             {
                 string ErrorDetail = "";
