@@ -161,7 +161,7 @@ namespace LorveRo.Tests
                 string template = "<Template Name=\"{0}\" AppearanceMode=\"2\" OrgProfile=\"0\" SLabel=\"1\" SEmail=\"0\" SOrg=\"0\" SUnit=\"0\" STime=\"0\"><Position /><Base64Images /></Template>";
                 File.WriteAllText(path, "<SignerProfile DefaultTemplate=\"1\">" + string.Concat(new[] { "Mẫu A", "Mẫu B", "Mẫu C" }.Select(name => string.Format(template, name))) + "</SignerProfile>");
                 Task.Run(() => new frm_Config().ShowDialog());
-                config = HostFixture.WaitFor(() => Application.OpenForms.OfType<frm_Config>().FirstOrDefault(f => f.Visible));
+                config = HostFixture.WaitFor(() => Application.OpenForms.OfType<frm_Config>().FirstOrDefault(f => f.Visible && HostFixture.Control<ComboBox>(f, "cbxTemplate").Items.Count == 4));
                 Action<int, string> press = (index, button) =>
                 {
                     config.Invoke(new Action(() => HostFixture.Control<ComboBox>(config, "cbxTemplate").SelectedIndex = index));
