@@ -95,6 +95,34 @@ namespace LorveRo.Tests
             Assert.Null(picked.Serial);
         }
 
+        [Theory]
+        [InlineData("api/cyberbill/GetCertAll")]
+        [InlineData("api/lorvero/SignPdf")]
+        public void SelectionMadeDuringACheckIsCheckedItself(string route)
+        {
+            PdfSignInfo_Sign request = new PdfSignInfo_Sign { FileData = PdfCheck.SamplePdf(), Page = 1, PX = 10, PY = 10, PW = 40, PH = 12 };
+            HostFixture.WithDialog(() => host.Post<object>(route, request), form =>
+            {
+                try
+                {
+                    ComboBox combo = HostFixture.Control<ComboBox>(form, "comboBoxCertificates");
+                    Button approve = HostFixture.Control<Button>(form, "btnAproove");
+                    Label status = HostFixture.Control<Label>(form, "labelStatusCertificates");
+                    form.Invoke(new Action(() =>
+                    {
+                        combo.SelectedIndex = combo.Items.IndexOf(HostFixture.SignerName);
+                        combo.SelectedIndex = combo.Items.IndexOf("Tran Thi Het Han");
+                    }));
+                    HostFixture.WaitFor(() => (string)form.Invoke(new Func<string>(() => status.Text)) == "Tình trạng: Chứng thư số đã hết hạn" ? status : null);
+                    Assert.False((bool)form.Invoke(new Func<bool>(() => approve.Enabled)));
+                }
+                finally
+                {
+                    form.Invoke(new Action(() => form.Close()));
+                }
+            });
+        }
+
         [Fact]
         public void RevokedCertificateKeepsSigningDisabled()
         {

@@ -309,6 +309,7 @@ namespace LorveRo.Host.Forms
                 checkedCert = selectedCert;
                 checkCertificate(checkedCert);
             } while (checkedCert != selectedCert);
+            e.Result = checkedCert;
             backgroundWorker1.ReportProgress(100);
         }
         /// <summary>
@@ -342,6 +343,12 @@ namespace LorveRo.Host.Forms
                 picLoading.Visible = false;
                 labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số.";
                 btnAproove.Enabled = false;
+            }
+            else if (e.Result != selectedCert)
+            {
+                // A selection made after the last check ended is checked now.
+                picLoading.Visible = true;
+                backgroundWorker1.RunWorkerAsync();
             }
             // If the template file cannot be read, LoadContentTemplate returns null, and the
             // preview keeps its previous text.

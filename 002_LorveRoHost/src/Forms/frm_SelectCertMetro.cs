@@ -421,6 +421,7 @@ namespace LorveRo.Host.Forms
                 checkedCert = selectedCert;
                 checkCertificate(checkedCert);
             } while (checkedCert != selectedCert);
+            e.Result = checkedCert;
             backgroundWorker1.ReportProgress(100);
         }
 
@@ -448,6 +449,12 @@ namespace LorveRo.Host.Forms
                 picLoading.Visible = false;
                 labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số.";
                 btnAproove.Enabled = false;
+            }
+            else if (e.Result != selectedCert)
+            {
+                // A selection made after the last check ended is checked now.
+                picLoading.Visible = true;
+                backgroundWorker1.RunWorkerAsync();
             }
 
         }
