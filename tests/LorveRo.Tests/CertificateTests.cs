@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -205,6 +206,43 @@ namespace LorveRo.Tests
             finally
             {
                 config?.Invoke(new Action(() => config.Close()));
+                File.WriteAllText(path, saved);
+            }
+        }
+
+        [Fact]
+        public void CheckCompletionKeepsThePreviewWhenATemplateLacksAnAttribute()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "LorveRo", "config", "Template", "profile.xml");
+            string saved = File.ReadAllText(path);
+            try
+            {
+                File.WriteAllText(path, "<SignerProfile DefaultTemplate=\"5\"><Template Name=\"Mẫu 1\" AppearanceMode=\"2\" OrgProfile=\"0\" SLabel=\"1\" SEmail=\"0\" SOrg=\"0\" SUnit=\"0\" STime=\"0\"><Position /><Base64Images /></Template>"
+                    + "<Template AppearanceMode=\"2\"><Position /><Base64Images /></Template></SignerProfile>");
+                PdfSignInfo_Sign request = new PdfSignInfo_Sign { FileData = PdfCheck.SamplePdf(), Page = 1, PX = 10, PY = 10, PW = 40, PH = 12 };
+                PdfSignInfo_Sign answer = HostFixture.WithDialog(() => host.Post<PdfSignInfo_Sign>("api/lorvero/SignPdf", request), form =>
+                {
+                    try
+                    {
+                        Button approve = HostFixture.Choose(form, HostFixture.SignerName);
+                        HostFixture.WaitFor(() => (bool)form.Invoke(new Func<bool>(() => approve.Enabled)) ? approve : null);
+                        // Mono posts the worker's completion to the first thread that made a control, so it is raised here.
+                        MethodInfo completed = form.GetType().GetMethod("backgroundWorker1_RunWorkerCompleted", BindingFlags.NonPublic | BindingFlags.Instance);
+                        RunWorkerCompletedEventArgs done = new RunWorkerCompletedEventArgs(((frm_PDFSigningOptions)form).selectedCert, null, false);
+                        form.Invoke(new Action(() => completed.Invoke(form, new object[] { null, done })));
+                        form.Invoke(new Action(() => approve.PerformClick()));
+                    }
+                    catch
+                    {
+                        form.Invoke(new Action(() => form.Close()));
+                        throw;
+                    }
+                });
+                Assert.Equal(100, answer.Status);
+                PdfCheck.AssertSignedBy(answer.FileDataSigned, HostFixture.Signer);
+            }
+            finally
+            {
                 File.WriteAllText(path, saved);
             }
         }
