@@ -9,7 +9,7 @@ certs="${XDG_CONFIG_HOME:-$HOME/.config}/.mono/certs"
 if [ -d "$certs/My" ] && [ ! -e "$certs/MY" ]; then
     ln -s My "$certs/MY"
 fi
-exe=002_LorveRoHost/bin/Release/net48/LorveRo.Host.exe
+exe=LorveRo.Host/bin/Release/net48/LorveRo.Host.exe
 [ -f "$exe" ] || dotnet build Security.sln -c Release -nologo -v q
 if [ -n "${DISPLAY:-}" ]; then
     exec mono "$exe"
