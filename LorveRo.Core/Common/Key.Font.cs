@@ -8,6 +8,6 @@ namespace LorveRo.Core.Common
         /// The signature font (Properties.Resources.times) as base64, written to a temporary file
         /// by PdfSign when Resources\times.ttf is missing beside the program.
         /// </summary>
-        public static string FontBas64 = Convert.ToBase64String(Properties.Resources.times);
+        public static string FontBase64 = Convert.ToBase64String(Properties.Resources.times);
     }
 }

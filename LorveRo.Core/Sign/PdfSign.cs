@@ -23,7 +23,7 @@ namespace LorveRo.Core.Sign
 
         }
 
-        public string SignPdfBase64(string fileData, X509Certificate2 x509, string textSignature, string base64Images, int typeImage, string urlTimstamp, int page, int pageX, int pageY, int pageW, int pageH,int border, ref string message)
+        public string SignPdfBase64(string fileData, X509Certificate2 x509, string textSignature, string base64Images, int typeImage, string urlTimestamp, int page, int pageX, int pageY, int pageW, int pageH,int border, ref string message)
         {
             if (x509 != null)
             {
@@ -52,7 +52,7 @@ namespace LorveRo.Core.Sign
                         {
                             string path = Path.GetTempPath();
                             string id = path + Guid.NewGuid().ToString();
-                            File.WriteAllBytes(id + ".ttf", Convert.FromBase64String(Key.FontBas64));
+                            File.WriteAllBytes(id + ".ttf", Convert.FromBase64String(Key.FontBase64));
                             fileFont = id + ".ttf";
                         }
                         pdfSig.FontFile = fileFont;
@@ -80,9 +80,9 @@ namespace LorveRo.Core.Sign
                         }
                         pdfSig.HashAlgorithm = HashAlgorithm.SHA256;
                         pdfSig.SignatureStandard = PdfSignatureStandard.Timestamp;
-                        if (!String.IsNullOrEmpty(urlTimstamp))
+                        if (!String.IsNullOrEmpty(urlTimestamp))
                         {
-                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimstamp);
+                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimestamp);
                         }
                         var strReturn = Convert.ToBase64String(pdfSig.ApplyDigitalSignature());
 
@@ -120,7 +120,7 @@ namespace LorveRo.Core.Sign
             return null;
         }
 
-        public string SignPdfBase64(string fileData, X509Certificate2 x509, string textSignature,string fieldName,string signDate, string base64Images, int typeImage, string urlTimstamp, int page, int pageX, int pageY, int pageW, int pageH, int border, string textSignatureColor,float fontSize,string alg, ref string message, ref int code)
+        public string SignPdfBase64(string fileData, X509Certificate2 x509, string textSignature,string fieldName,string signDate, string base64Images, int typeImage, string urlTimestamp, int page, int pageX, int pageY, int pageW, int pageH, int border, string textSignatureColor,float fontSize,string alg, ref string message, ref int code)
         {
             code = 100;
             if (x509 != null)
@@ -150,7 +150,7 @@ namespace LorveRo.Core.Sign
                         {
                             string path = Path.GetTempPath();
                             string id = path + Guid.NewGuid().ToString() + ".ttf";
-                            File.WriteAllBytes(id, Convert.FromBase64String(Key.FontBas64));
+                            File.WriteAllBytes(id, Convert.FromBase64String(Key.FontBase64));
                             fileFont = id;
                         }
                         pdfSig.FontFile = fileFont;
@@ -208,9 +208,9 @@ namespace LorveRo.Core.Sign
                         pdfSig.PadesLtvLevel = PadesLtvLevel.IncludeRevocationCache;
                         pdfSig.SignatureStandard = PdfSignatureStandard.Timestamp;
 
-                        if (!String.IsNullOrEmpty(urlTimstamp))
+                        if (!String.IsNullOrEmpty(urlTimestamp))
                         {
-                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimstamp);
+                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimestamp);
                         }
                         string strReturn = string.Empty;
                         if(!string.IsNullOrEmpty(fieldName))
@@ -261,7 +261,7 @@ namespace LorveRo.Core.Sign
             return null;
         }
 
-        public string SignPdfBase64HTop(string fileData, X509Certificate2 x509, string textSignature,string signDate, string base64Images, int typeImage, string urlTimstamp, int page,SignaturePosition position, ref string message)
+        public string SignPdfBase64HTop(string fileData, X509Certificate2 x509, string textSignature,string signDate, string base64Images, int typeImage, string urlTimestamp, int page,SignaturePosition position, ref string message)
         {
             if (x509 != null)
             {
@@ -319,9 +319,9 @@ namespace LorveRo.Core.Sign
                         }
                         pdfSig.HashAlgorithm = HashAlgorithm.SHA256;
                         pdfSig.SignatureStandard = PdfSignatureStandard.Timestamp;
-                        if (!String.IsNullOrEmpty(urlTimstamp))
+                        if (!String.IsNullOrEmpty(urlTimestamp))
                         {
-                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimstamp);
+                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimestamp);
                         }
                         string strReturn = string.Empty;
                         strReturn = Convert.ToBase64String(pdfSig.ApplyDigitalSignature());

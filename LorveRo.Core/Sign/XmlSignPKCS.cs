@@ -128,7 +128,7 @@ namespace LorveRo.Core.Sign
                         XmlDsigC14NTransform c14 = new XmlDsigC14NTransform();
 
                         c14 = new XmlDsigC14NTransform();
-                        RSACryptoServiceProvider la_key = null;
+                        RSACryptoServiceProvider rsaKey = null;
                         try
                         {
                             // The private key is exported and re-imported into a provider that is
@@ -136,15 +136,15 @@ namespace LorveRo.Core.Sign
                             // directly. The as-cast yields null when that key is not an
                             // RSACryptoServiceProvider.
                             string liveProviderXml = item.PrivateKey.ToXmlString(true);
-                            la_key = new RSACryptoServiceProvider(new CspParameters(24));
-                            la_key.PersistKeyInCsp = false;
-                            la_key.FromXmlString(liveProviderXml);
-                            signedXml.SigningKey = la_key;
+                            rsaKey = new RSACryptoServiceProvider(new CspParameters(24));
+                            rsaKey.PersistKeyInCsp = false;
+                            rsaKey.FromXmlString(liveProviderXml);
+                            signedXml.SigningKey = rsaKey;
                         }
                         catch (Exception ex)
                         {
-                            la_key = item.PrivateKey as RSACryptoServiceProvider;
-                            signedXml.SigningKey = la_key;
+                            rsaKey = item.PrivateKey as RSACryptoServiceProvider;
+                            signedXml.SigningKey = rsaKey;
                         }
 
 
@@ -163,7 +163,7 @@ namespace LorveRo.Core.Sign
                             KeyInfo keyInfo = new KeyInfo();
                             if (this.IncludeKeyInfo)
                             {
-                                keyInfo.AddClause(new RSAKeyValue(la_key));
+                                keyInfo.AddClause(new RSAKeyValue(rsaKey));
                             }
                             if (this.IncludeSignatureCertificate)
                             {

@@ -82,11 +82,11 @@ namespace LorveRo.Host.API
                 DateTime FromDate = DateTime.ParseExact(signinfo.SignDate, inputFormats, CultureInfo.InvariantCulture, DateTimeStyles.None);
                 _logger.Info("1:"+FromDate.ToString());
                 DateTime theTime = DateTime.Now;
-                TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById ("SE Asia Standard Time");
-                DateTime estTime = TimeZoneInfo.ConvertTime (theTime, TimeZoneInfo.Local, est);
+                TimeZoneInfo seAsiaZone = TimeZoneInfo.FindSystemTimeZoneById ("SE Asia Standard Time");
+                DateTime seAsiaTime = TimeZoneInfo.ConvertTime (theTime, TimeZoneInfo.Local, seAsiaZone);
 
-                _logger.Info("2 tstTime:" + estTime.ToString());
-                if (FromDate <= estTime.AddMinutes(5))
+                _logger.Info("2 tstTime:" + seAsiaTime.ToString());
+                if (FromDate <= seAsiaTime.AddMinutes(5))
                 {
                     if (signinfo?.XmlData != null)
                     {
@@ -170,12 +170,12 @@ namespace LorveRo.Host.API
                 
                
                 DateTime theTime = DateTime.Now;
-                TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
-                DateTime estTime = TimeZoneInfo.ConvertTime(theTime, TimeZoneInfo.Local, est);
+                TimeZoneInfo seAsiaZone = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
+                DateTime seAsiaTime = TimeZoneInfo.ConvertTime(theTime, TimeZoneInfo.Local, seAsiaZone);
 
-                 _logger.Info("2 tstTime:" + estTime.ToString());
+                 _logger.Info("2 tstTime:" + seAsiaTime.ToString());
                
-                if (FromDate <= estTime.AddMinutes(5))
+                if (FromDate <= seAsiaTime.AddMinutes(5))
                 {
                     if (signinfo?.XmlData != null)
                     {
@@ -307,11 +307,11 @@ namespace LorveRo.Host.API
                 DateTime FromDate = DateTime.ParseExact(signinfo.SignDate, inputFormats, CultureInfo.InvariantCulture, DateTimeStyles.None);
                 string xmlData = signinfo.XmlData;
                 DateTime theTime = DateTime.Now;
-                TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
-                DateTime estTime = TimeZoneInfo.ConvertTime(theTime, TimeZoneInfo.Local, est);
+                TimeZoneInfo seAsiaZone = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
+                DateTime seAsiaTime = TimeZoneInfo.ConvertTime(theTime, TimeZoneInfo.Local, seAsiaZone);
 
-                _logger.Info("2 tstTime:" + estTime.ToString());
-                if (FromDate <= estTime.AddMinutes(5))
+                _logger.Info("2 tstTime:" + seAsiaTime.ToString());
+                if (FromDate <= seAsiaTime.AddMinutes(5))
                 {
                     _logger.Info("SIGN");
                     if (signinfo?.XmlData != null)
@@ -427,11 +427,11 @@ namespace LorveRo.Host.API
                 DateTime FromDate = DateTime.ParseExact(signinfo.SignDate, inputFormats, CultureInfo.InvariantCulture, DateTimeStyles.None);
                 string xmlData = signinfo.XmlData;
                 DateTime theTime = DateTime.Now;
-                TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
-                DateTime estTime = TimeZoneInfo.ConvertTime(theTime, TimeZoneInfo.Local, est);
+                TimeZoneInfo seAsiaZone = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
+                DateTime seAsiaTime = TimeZoneInfo.ConvertTime(theTime, TimeZoneInfo.Local, seAsiaZone);
 
-                _logger.Info("2 tstTime:" + estTime.ToString());
-                if (FromDate <= estTime.AddMinutes(5))
+                _logger.Info("2 tstTime:" + seAsiaTime.ToString());
+                if (FromDate <= seAsiaTime.AddMinutes(5))
                 {
                     if (signinfo?.XmlData != null)
                     {
@@ -538,29 +538,29 @@ namespace LorveRo.Host.API
                     {
                         foreach (X509Certificate2 certSign in listCerts)
                         {
-                            string xmlAlgName = $"SHA1RSA";
+                            string sigAlgorithm = $"SHA1RSA";
 
                             if (certSign.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
                             {
-                                xmlAlgName = $"SHA256RSA";
+                                sigAlgorithm = $"SHA256RSA";
                             }
                             var signDate = signinfo.SignDate;
                             if (string.IsNullOrEmpty(signDate))
                             {
                                 DateTime theTime = DateTime.Now;
-                                TimeZoneInfo est = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
-                                DateTime estTime = TimeZoneInfo.ConvertTime(theTime, TimeZoneInfo.Local, est);
+                                TimeZoneInfo seAsiaZone = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
+                                DateTime seAsiaTime = TimeZoneInfo.ConvertTime(theTime, TimeZoneInfo.Local, seAsiaZone);
 
-                                _logger.Info("2 tstTime:" + estTime.ToString());
+                                _logger.Info("2 tstTime:" + seAsiaTime.ToString());
 
-                                signDate = estTime.ToString();
+                                signDate = seAsiaTime.ToString();
 
                             }
                             var appearanceText = "Ký bởi : " + certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false) + "\nNgày ký: " + signDate;
                             PdfSign pdfSign = new PdfSign();
                             signinfo.Status = FileStatus.New;
                             signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, certSign, appearanceText, signinfo.FieldName, signinfo.SignDate, "", 2, "", signinfo.Page,
-                                                                            signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH, signinfo.SignatureBorder , "", 0, xmlAlgName,
+                                                                            signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH, signinfo.SignatureBorder , "", 0, sigAlgorithm,
                                                                             ref errMsg,ref retValue);
 
 
@@ -602,9 +602,9 @@ namespace LorveRo.Host.API
                             {
                                 if (errMsg.Contains("Invalid algorithm specified"))
                                 {
-                                    xmlAlgName = $"SHA1RSA";
+                                    sigAlgorithm = $"SHA1RSA";
                                     signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, certSign, appearanceText, signinfo.FieldName, signinfo.SignDate, "", 2, "", signinfo.Page,
-                                                                            signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH, signinfo.SignatureBorder, "", 0, xmlAlgName,
+                                                                            signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH, signinfo.SignatureBorder, "", 0, sigAlgorithm,
                                                                             ref errMsg,ref retValue);
                                     if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                                     {

@@ -62,8 +62,6 @@ namespace LorveRo.Host.API
         [AcceptVerbs("GET", "POST")]
         public string GetCertStore(string mst)
         {
-            string _GetCertStore = string.Empty;
-
             List<X509Certificate2> listCA = new List<X509Certificate2>();
             listCA = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert2(mst);
 
@@ -80,9 +78,7 @@ namespace LorveRo.Host.API
                 certinfo.ValidTo = certSign.NotAfter.ToString("dd/MM/yyyy");
                 listCertificateInfo.Add(certinfo);
             }
-            _GetCertStore = JsonConvert.SerializeObject(listCertificateInfo);
-
-            return _GetCertStore;
+            return JsonConvert.SerializeObject(listCertificateInfo);
         }
 
         //api/cyberbook/Pdf
@@ -251,8 +247,8 @@ namespace LorveRo.Host.API
                 XmlSig.IncludeSignatureCertificate = true;
                 XmlSig.RemoveWhitespaces = true;
 
-                string[] dateforamst = { "dd-MM-yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy", "dd/MM/yyyy" };
-                DateTime tSignDate = DateTime.ParseExact(signinfo.SignDate, dateforamst, CultureInfo.InvariantCulture, DateTimeStyles.None);
+                string[] dateFormats = { "dd-MM-yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy", "dd/MM/yyyy" };
+                DateTime tSignDate = DateTime.ParseExact(signinfo.SignDate, dateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None);
 
                 if (tSignDate <= DateTime.Now)
                 {
@@ -300,8 +296,8 @@ namespace LorveRo.Host.API
                 X509Certificate2 cert = new X509Certificate2(); ;
                 signinfo.Status = FileStatus.New;
                 LorveRo.Core.Sign.XmlSign XmlSig = new Core.Sign.XmlSign(signinfo.CertSerial);
-                string[] dateforamst = { "dd-MM-yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy", "dd/MM/yyyy" };
-                DateTime tSignDate = DateTime.ParseExact(signinfo.SignDate, dateforamst, CultureInfo.InvariantCulture, DateTimeStyles.None);
+                string[] dateFormats = { "dd-MM-yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy", "dd/MM/yyyy" };
+                DateTime tSignDate = DateTime.ParseExact(signinfo.SignDate, dateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None);
                 if (tSignDate <= DateTime.Now.AddMinutes(5))
                 {
                     if (signinfo.XmlData != null)
@@ -358,8 +354,8 @@ namespace LorveRo.Host.API
                 {
                     signinfo.NodeSignature = "DSCKS";
                 }
-                string[] dateforamst = { "dd-MM-yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy", "dd/MM/yyyy" };
-                DateTime tSignDate = DateTime.ParseExact(signinfo.SignDate, dateforamst, CultureInfo.InvariantCulture, DateTimeStyles.None);
+                string[] dateFormats = { "dd-MM-yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy", "dd/MM/yyyy" };
+                DateTime tSignDate = DateTime.ParseExact(signinfo.SignDate, dateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None);
                 string strData = signinfo.XmlData;
                 if (tSignDate <= DateTime.Now.AddMinutes(5))
                 {

@@ -45,7 +45,7 @@ namespace LorveRo.Host.API
             {
                 string err = "";
                 int errcode = 100;
-                X509Certificate2 Certs = new X509Certificate2();
+                X509Certificate2 cert = new X509Certificate2();
                 TemplatePDF TemplatePDF = new TemplatePDF();
                 var form = new frm_PDFSigningOptions(signinfo.MST, signinfo.CertSerial);
                 form.Cert = new X509Certificate2();
@@ -55,26 +55,26 @@ namespace LorveRo.Host.API
                 form.Dispose();
                 if (dialogResult == System.Windows.Forms.DialogResult.OK)
                 {
-                    Certs = form.Cert;
+                    cert = form.Cert;
                     TemplatePDF = form.TemplatePDF;
                     PdfSignTemplate pdfSignTemplate = new PdfSignTemplate();
-                    string Signature = pdfSignTemplate.GetTextSignature(TemplatePDF, Certs, signinfo.SignDate);
+                    string Signature = pdfSignTemplate.GetTextSignature(TemplatePDF, cert, signinfo.SignDate);
                     string TSAUrl = pdfSignTemplate.GetTSAConfig();
-                    int pada = 0;
+                    int imageMode = 0;
                     if (TemplatePDF.Name != null)
                     {
                         if (TemplatePDF.AppearanceMode == "1")
                         {
-                            pada = 1;
+                            imageMode = 1;
                         }
                         if (TemplatePDF.AppearanceMode == "2")
                         {
-                            pada = 2;
+                            imageMode = 2;
                         }
                     }
 
                     string algorsigner = "SHA1RSA";
-                    if (Certs.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
+                    if (cert.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
                     {
                         algorsigner = "SHA256RSA";
                     }
@@ -82,8 +82,8 @@ namespace LorveRo.Host.API
                     PdfSign pdfSign = new PdfSign();
 
                     signinfo.Status = FileStatus.New;
-                    signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
-                        signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
+                    signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, Signature, signinfo.FieldName,
+                        signinfo.SignDate, TemplatePDF.Base64Images, imageMode, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
                         , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, ref err, ref errcode);
 
                     if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
@@ -99,18 +99,18 @@ namespace LorveRo.Host.API
                                 string RequestPath = "api/cybercrm/signpdf";
                                 string RequestTime = DateTime.Now.ToString();
                                 nInfoCertificate objCheckCert = new nInfoCertificate();
-                                string CertUID = objCheckCert.fX509GetUID(Certs);
-                                string CertUID2 = CertUID.Substring(CertUID.LastIndexOf(":") + 1);
-                                string CertCN = Certs.GetNameInfo(X509NameType.SimpleName, false);
-                                string CertSubject = Certs.Subject;
-                                string SerialNumber = Certs.SerialNumber;
+                                string CertUID = objCheckCert.fX509GetUID(cert);
+                                string TaxId = CertUID.Substring(CertUID.LastIndexOf(":") + 1);
+                                string CertCN = cert.GetNameInfo(X509NameType.SimpleName, false);
+                                string CertSubject = cert.Subject;
+                                string SerialNumber = cert.SerialNumber;
                                 int Partner = 2;
-                                string RequestIP = "CyberQLBH";
-                                string IssuedBy = Certs.GetNameInfo(X509NameType.SimpleName, true);
-                                string ValidFrom = Certs.NotBefore.ToString();
-                                string ValidTo = Certs.NotAfter.ToString();
+                                string ClientName = "CyberQLBH";
+                                string IssuedBy = cert.GetNameInfo(X509NameType.SimpleName, true);
+                                string ValidFrom = cert.NotBefore.ToString();
+                                string ValidTo = cert.NotAfter.ToString();
 
-                                LogingServer.SaveLog(RequestPath, RequestTime, CertUID2, CertCN, CertSubject, SerialNumber, Partner, RequestIP, _TokenAPI.token, IssuedBy, ValidFrom, ValidTo);
+                                LogingServer.SaveLog(RequestPath, RequestTime, TaxId, CertCN, CertSubject, SerialNumber, Partner, ClientName, _TokenAPI.token, IssuedBy, ValidFrom, ValidTo);
                             }
                         }
                         catch
@@ -124,8 +124,8 @@ namespace LorveRo.Host.API
                         if (err.Contains("Invalid algorithm specified"))
                         {
                             algorsigner = "SHA1RSA";
-                            signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
-                          signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
+                            signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, Signature, signinfo.FieldName,
+                          signinfo.SignDate, TemplatePDF.Base64Images, imageMode, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
                           , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, ref err, ref errcode);
                             if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                             {
@@ -163,7 +163,7 @@ namespace LorveRo.Host.API
             {
                 string err = "";
                 int errcode = 100;
-                X509Certificate2 Certs = new X509Certificate2();
+                X509Certificate2 cert = new X509Certificate2();
                 TemplatePDF TemplatePDF = new TemplatePDF();
                 var form = new frm_PDFSigningOptions(signinfo.MST, signinfo.CertSerial);
                 form.Cert = new X509Certificate2();
@@ -172,30 +172,29 @@ namespace LorveRo.Host.API
                 if(!string.IsNullOrEmpty(signinfo.FileData))
                 {
                     {
-                        X509Certificate2 Cert = LorveRo.Core.Common.DigitalCertificateInfo.GetCert(signinfo.CertSerial);
-                        Certs = Cert;
+                        cert = LorveRo.Core.Common.DigitalCertificateInfo.GetCert(signinfo.CertSerial);
                         TemplatePDF = form.TemplatePDF;
                         form.Dispose();
 
                         PdfSignTemplate pdfSignTemplate = new PdfSignTemplate();
 
-                        string Signature = pdfSignTemplate.GetTextSignature(TemplatePDF, Certs, signinfo.SignDate);
+                        string Signature = pdfSignTemplate.GetTextSignature(TemplatePDF, cert, signinfo.SignDate);
                         string TSAUrl = pdfSignTemplate.GetTSAConfig();
-                        int pada = 0;
+                        int imageMode = 0;
                         if (TemplatePDF.Name != null)
                         {
                             if (TemplatePDF.AppearanceMode == "1")
                             {
-                                pada = 1;
+                                imageMode = 1;
                             }
                             if (TemplatePDF.AppearanceMode == "2")
                             {
-                                pada = 2;
+                                imageMode = 2;
                             }
                         }
 
                         string algorsigner = "SHA1RSA";
-                        if (Certs.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
+                        if (cert.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
                         {
                             algorsigner = "SHA256RSA";
                         }
@@ -204,8 +203,8 @@ namespace LorveRo.Host.API
 
 
                         signinfo.Status = FileStatus.New;
-                        signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
-                            signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
+                        signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, Signature, signinfo.FieldName,
+                            signinfo.SignDate, TemplatePDF.Base64Images, imageMode, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
                             , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, ref err, ref errcode);
 
 
@@ -223,18 +222,18 @@ namespace LorveRo.Host.API
                                     string RequestPath = "api/cybercrm/signmultipdf";
                                     string RequestTime = DateTime.Now.ToString();
                                     nInfoCertificate objCheckCert = new nInfoCertificate();
-                                    string CertUID = objCheckCert.fX509GetUID(Certs);
-                                    string CertUID2 = CertUID.Substring(CertUID.LastIndexOf(":") + 1);
-                                    string CertCN = Certs.GetNameInfo(X509NameType.SimpleName, false);
-                                    string CertSubject = Certs.Subject;
-                                    string SerialNumber = Certs.SerialNumber;
+                                    string CertUID = objCheckCert.fX509GetUID(cert);
+                                    string TaxId = CertUID.Substring(CertUID.LastIndexOf(":") + 1);
+                                    string CertCN = cert.GetNameInfo(X509NameType.SimpleName, false);
+                                    string CertSubject = cert.Subject;
+                                    string SerialNumber = cert.SerialNumber;
                                     int Partner = 2;
-                                    string RequestIP = "CyberQLBH";
-                                    string IssuedBy = Certs.GetNameInfo(X509NameType.SimpleName, true);
-                                    string ValidFrom = Certs.NotBefore.ToString();
-                                    string ValidTo = Certs.NotAfter.ToString();
+                                    string ClientName = "CyberQLBH";
+                                    string IssuedBy = cert.GetNameInfo(X509NameType.SimpleName, true);
+                                    string ValidFrom = cert.NotBefore.ToString();
+                                    string ValidTo = cert.NotAfter.ToString();
 
-                                    LogingServer.SaveLog(RequestPath, RequestTime, CertUID2, CertCN, CertSubject, SerialNumber, Partner, RequestIP, _TokenAPI.token, IssuedBy, ValidFrom, ValidTo);
+                                    LogingServer.SaveLog(RequestPath, RequestTime, TaxId, CertCN, CertSubject, SerialNumber, Partner, ClientName, _TokenAPI.token, IssuedBy, ValidFrom, ValidTo);
                                 }
                             }
                             catch
@@ -248,8 +247,8 @@ namespace LorveRo.Host.API
                             if (err.Contains("Invalid algorithm specified"))
                             {
                                 algorsigner = "SHA1RSA";
-                                signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, Certs, Signature, signinfo.FieldName,
-                              signinfo.SignDate, TemplatePDF.Base64Images, pada, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
+                                signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, cert, Signature, signinfo.FieldName,
+                              signinfo.SignDate, TemplatePDF.Base64Images, imageMode, TSAUrl, signinfo.Page, signinfo.PX, signinfo.PY
                               , signinfo.PW, signinfo.PH, signinfo.SignatureBorder, signinfo.SignatureTextColor, 0, algorsigner, ref err, ref errcode);
                                 if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                                 {

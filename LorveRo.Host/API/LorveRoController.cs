@@ -397,8 +397,7 @@ namespace LorveRo.Host.API
         [HttpPost, AcceptVerbs("GET", "POST")]
         public string VerifyOffice([FromBody] VerifySignature signinfo)
         {
-            var utf8Bytes = "Chưa có hàm xử lý kiểm tra file office";
-            return utf8Bytes;
+            return "Chưa có hàm xử lý kiểm tra file office";
         }
 
     }

@@ -128,17 +128,17 @@ namespace LorveRo.Host.API
                                 string ep = "api/lorvotor/signxml";
                                 string callDate = DateTime.Now.ToString();
                                 nInfoCertificate nInfo = new nInfoCertificate();
-                                string GetUID = nInfo.fX509GetUID(certBHXH);
-                                string certCode = GetUID.Substring(GetUID.LastIndexOf(":") + 1);
+                                string uid = nInfo.fX509GetUID(certBHXH);
+                                string certCode = uid.Substring(uid.LastIndexOf(":") + 1);
                                 string alias = certBHXH.GetNameInfo(X509NameType.SimpleName, false);
                                 string subject = certBHXH.Subject;
                                 string serial = certBHXH.SerialNumber;
                                 int documentType = 3;
-                                string apiKey = "CymeTo";
+                                string clientName = "CymeTo";
                                 string organization = certBHXH.GetNameInfo(X509NameType.SimpleName, true);
                                 string validFrom = certBHXH.NotBefore.ToString();
                                 string validTo = certBHXH.NotAfter.ToString();
-                                LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, apiKey, logcare.token, organization, validFrom, validTo);
+                                LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, logcare.token, organization, validFrom, validTo);
 
                             }
                         }
@@ -263,17 +263,17 @@ namespace LorveRo.Host.API
                                     string ep = "api/lorvotor/signpdf";
                                     string callDate = DateTime.Now.ToString();
                                     nInfoCertificate nInfo = new nInfoCertificate();
-                                    string GetUID = nInfo.fX509GetUID(cert);
-                                    string certCode = GetUID.Substring(GetUID.LastIndexOf(":") + 1);
+                                    string uid = nInfo.fX509GetUID(cert);
+                                    string certCode = uid.Substring(uid.LastIndexOf(":") + 1);
                                     string alias = cert.GetNameInfo(X509NameType.SimpleName, false);
                                     string subject = cert.Subject;
                                     string serial = cert.SerialNumber;
                                     int documentType = 2;
-                                    string apiKey = "LorvoTor";
+                                    string clientName = "LorvoTor";
                                     string organization = cert.GetNameInfo(X509NameType.SimpleName, true);
                                     string validFrom = cert.NotBefore.ToString();
                                     string validTo = cert.NotAfter.ToString();
-                                    LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, apiKey, logcare.token, organization, validFrom, validTo);
+                                    LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, logcare.token, organization, validFrom, validTo);
 
                                 }
                             }
@@ -366,17 +366,17 @@ namespace LorveRo.Host.API
                                     string ep = "api/lorvotor/signoffice";
                                     string callDate = DateTime.Now.ToString();
                                     nInfoCertificate nInfo = new nInfoCertificate();
-                                    string GetUID = nInfo.fX509GetUID(cert);
-                                    string certCode = GetUID.Substring(GetUID.LastIndexOf(":") + 1);
+                                    string uid = nInfo.fX509GetUID(cert);
+                                    string certCode = uid.Substring(uid.LastIndexOf(":") + 1);
                                     string alias = cert.GetNameInfo(X509NameType.SimpleName, false);
                                     string subject = cert.Subject;
                                     string serial = cert.SerialNumber;
                                     int documentType = 2;
-                                    string apiKey = "LorvoTor";
+                                    string clientName = "LorvoTor";
                                     string organization = cert.GetNameInfo(X509NameType.SimpleName, true);
                                     string validFrom = cert.NotBefore.ToString();
                                     string validTo = cert.NotAfter.ToString();
-                                    LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, apiKey, logcare.token, organization, validFrom, validTo);
+                                    LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, logcare.token, organization, validFrom, validTo);
 
                                 }
                             }

@@ -27,13 +27,13 @@ namespace LorveRo.Host.API
         {
             CertificateInfo _CertificateInfo = new CertificateInfo();
 
-            using (var SelectCertifiaceTFrom = new frm_SelectCertMetro(Mst))
+            using (var selectCertForm = new frm_SelectCertMetro(Mst))
             {
-                SelectCertifiaceTFrom.Cert = new CertificateInfo();
-                SelectCertifiaceTFrom.TopMost = true;
-                if (SelectCertifiaceTFrom.ShowDialog() == DialogResult.OK)
+                selectCertForm.Cert = new CertificateInfo();
+                selectCertForm.TopMost = true;
+                if (selectCertForm.ShowDialog() == DialogResult.OK)
                 {
-                    _CertificateInfo = SelectCertifiaceTFrom.Cert;
+                    _CertificateInfo = selectCertForm.Cert;
                 }
             }
             return _CertificateInfo;
@@ -46,13 +46,13 @@ namespace LorveRo.Host.API
             string Mst = string.Empty;
             CertificateInfo _CertificateInfo = new CertificateInfo();
 
-            using (var SelectCertifiaceTFrom = new frm_SelectCertMetro(Mst))
+            using (var selectCertForm = new frm_SelectCertMetro(Mst))
             {
-                SelectCertifiaceTFrom.Cert = new CertificateInfo();
-                SelectCertifiaceTFrom.TopMost = true;
-                if (SelectCertifiaceTFrom.ShowDialog() == DialogResult.OK)
+                selectCertForm.Cert = new CertificateInfo();
+                selectCertForm.TopMost = true;
+                if (selectCertForm.ShowDialog() == DialogResult.OK)
                 {
-                    _CertificateInfo = SelectCertifiaceTFrom.Cert;
+                    _CertificateInfo = selectCertForm.Cert;
                 }
             }
             return _CertificateInfo;

@@ -847,7 +847,7 @@ _logger.Error(exx);
                 {
                     // True when the new name already belongs to another template. In that case
                     // nothing is written.
-                    bool dem = false;
+                    bool nameExists = false;
                     var nameOldTemplate = cbxTemplate.Text;
                     var template = GetTemplateEdit(nameTemplate, picLogoTemplate.Image, chucVu);
                     string spath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -860,11 +860,11 @@ _logger.Error(exx);
                         var templates = xmlTemp.Descendants("Template").Where(x => x.Attribute("Name").Value == nameTemplate).ToList();
                         if (templates.Count != 0)
                         {                            
-                            dem = true;
+                            nameExists = true;
                             
                         }
                     }
-                    if (dem==false)
+                    if (nameExists==false)
                     {
                         // The element is found by its old name, taken from the combo box, before
                         // its Name attribute is overwritten.
@@ -929,62 +929,62 @@ _logger.Error(exx);
         /// </summary>
         /// <param name="nameTemplate"></param>
         /// <param name="img"></param>
-        /// <param name="chuVu"></param>
+        /// <param name="chucVu"></param>
         /// <returns></returns>
-        private TemplatePDF GetTemplate(string nameTemplate, Image img, string chuVu)
+        private TemplatePDF GetTemplate(string nameTemplate, Image img, string chucVu)
         {
-            var tempalte = new TemplatePDF();
-            tempalte.Name = nameTemplate;
-            tempalte.OrgProfile = "0";
-            tempalte.SLabel = "0";
-            tempalte.SEmail = "0";
-            tempalte.SOrg = "0";
-            tempalte.SUnit = "0";
-            tempalte.Position = chuVu;
-            tempalte.STime = "0";
-            tempalte.Base64Images = string.Empty;
+            var template = new TemplatePDF();
+            template.Name = nameTemplate;
+            template.OrgProfile = "0";
+            template.SLabel = "0";
+            template.SEmail = "0";
+            template.SOrg = "0";
+            template.SUnit = "0";
+            template.Position = chucVu;
+            template.STime = "0";
+            template.Base64Images = string.Empty;
 
             if (rdioImageAndText.Checked)
             {
-                tempalte.AppearanceMode = "0"; //hinh và text
+                template.AppearanceMode = "0"; //hinh và text
             }
             if (rdioImage.Checked)
             {
-                tempalte.AppearanceMode = "1"; // hình
+                template.AppearanceMode = "1"; // hình
             }
             if (rdioText.Checked)
             {
-                tempalte.AppearanceMode = "2"; // text
+                template.AppearanceMode = "2"; // text
             }
 
             if (checkCKToChuc.Checked)
             {
-                tempalte.OrgProfile = "1";
+                template.OrgProfile = "1";
             }
 
             if (checkNhan.Checked)
             {
-                tempalte.SLabel = "1";
+                template.SLabel = "1";
             }
 
             if (checkEmail.Checked)
             {
-                tempalte.SEmail = "1";
+                template.SEmail = "1";
             }
 
             if (checkCoQuan.Checked)
             {
-                tempalte.SOrg = "1";
+                template.SOrg = "1";
             }
 
             if (checkDonVi.Checked)
             {
-                tempalte.SUnit = "1";
+                template.SUnit = "1";
             }
 
             if (checkThoiGianKy.Checked)
             {
-                tempalte.STime = "1";
+                template.STime = "1";
             }
 
             // A new template always gets an image. Without a picture, the built-in default logo is
@@ -998,74 +998,74 @@ _logger.Error(exx);
                     // before it is turned into Base64.
                     bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                     byte[] bitmapData = ms.ToArray();
-                    tempalte.Base64Images = Convert.ToBase64String(bitmapData);
+                    template.Base64Images = Convert.ToBase64String(bitmapData);
                 }
             }
             else
             {
-                tempalte.Base64Images = Base64File.Logox150;
+                template.Base64Images = Base64File.Logox150;
             }
-            return tempalte;
+            return template;
         }
         /// <summary>
         /// Lưu Mẫu chữ ký (Cập nhật)
         /// </summary>
         /// <param name="nameTemplate"></param>
         /// <param name="img"></param>
-        /// <param name="chuVu"></param>
+        /// <param name="chucVu"></param>
         /// <returns></returns>
-        private TemplatePDF GetTemplateEdit(string nameTemplate, Image img, string chuVu)
+        private TemplatePDF GetTemplateEdit(string nameTemplate, Image img, string chucVu)
         {
-            var tempalte = new TemplatePDF();
-            tempalte.Name = nameTemplate;
-            tempalte.OrgProfile = "0";
-            tempalte.SLabel = "0";
-            tempalte.SEmail = "0";
-            tempalte.SOrg = "0";
-            tempalte.SUnit = "0";
-            tempalte.Position = chuVu;
-            tempalte.STime = "0";
+            var template = new TemplatePDF();
+            template.Name = nameTemplate;
+            template.OrgProfile = "0";
+            template.SLabel = "0";
+            template.SEmail = "0";
+            template.SOrg = "0";
+            template.SUnit = "0";
+            template.Position = chucVu;
+            template.STime = "0";
             if (rdioImageAndText.Checked)
             {
-                tempalte.AppearanceMode = "0"; //hinh và text
+                template.AppearanceMode = "0"; //hinh và text
             }
             if (rdioImage.Checked)
             {
-                tempalte.AppearanceMode = "1"; // hình
+                template.AppearanceMode = "1"; // hình
             }
             if (rdioText.Checked)
             {
-                tempalte.AppearanceMode = "2"; // text
+                template.AppearanceMode = "2"; // text
             }
 
             if (checkCKToChuc.Checked)
             {
-                tempalte.OrgProfile = "1";
+                template.OrgProfile = "1";
             }
 
             if (checkNhan.Checked)
             {
-                tempalte.SLabel = "1";
+                template.SLabel = "1";
             }
 
             if (checkEmail.Checked)
             {
-                tempalte.SEmail = "1";
+                template.SEmail = "1";
             }
 
             if (checkCoQuan.Checked)
             {
-                tempalte.SOrg = "1";
+                template.SOrg = "1";
             }
 
             if (checkDonVi.Checked)
             {
-                tempalte.SUnit = "1";
+                template.SUnit = "1";
             }
 
             if (checkThoiGianKy.Checked)
             {
-                tempalte.STime = "1";
+                template.STime = "1";
             }
 
             // Unlike GetTemplate, there is no fallback to the default logo here. A missing picture
@@ -1077,10 +1077,10 @@ _logger.Error(exx);
                 {
                     bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                     byte[] bitmapData = ms.ToArray();
-                    tempalte.Base64Images = Convert.ToBase64String(bitmapData);
+                    template.Base64Images = Convert.ToBase64String(bitmapData);
                 }
             }
-            return tempalte;
+            return template;
         }
 
 

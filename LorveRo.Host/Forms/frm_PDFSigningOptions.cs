@@ -245,18 +245,18 @@ namespace LorveRo.Host.Forms
                 {
                     Color colorValid;
                     string messValid = "Tình trạng: Chứng thư số có hiệu lực ";
-                    string meothodCheck = "";
+                    string methodCheck = "";
                     string errorstring = "";
                     string exStr = "";
                     colorValid = Color.Green;
                     // errorstring is passed by ref and overwritten by each later attempt, so
-                    // meothodCheck always describes the last method tried.
+                    // methodCheck always describes the last method tried.
                     CertificateStatus result_CheckOCSP = LorveRoLib.Certificates.DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.OCSP, ref errorstring);
-                    meothodCheck = "OCSP : " + errorstring;
+                    methodCheck = "OCSP : " + errorstring;
                     if (result_CheckOCSP != CertificateStatus.VALID && result_CheckOCSP != CertificateStatus.REVOKED)
                     {
                         result_CheckOCSP = LorveRoLib.Certificates.DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.CRL, ref errorstring);
-                        meothodCheck = "CRL : " + errorstring;
+                        methodCheck = "CRL : " + errorstring;
                     }
                     if (result_CheckOCSP != CertificateStatus.VALID && result_CheckOCSP != CertificateStatus.REVOKED)
                     {
@@ -266,27 +266,27 @@ namespace LorveRo.Host.Forms
                         result_CheckOCSP = LorveRoLib.Certificates.DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.LocalTime, ref errorstring);
                         messValid = "Tình trạng: Chứng thư số có thời gian hợp lệ. Không kiểm tra được tình trạng thu hồi CTS thông qua OCSP và CRL";
                         colorValid = Color.Orange;
-                        meothodCheck = "LocalTime : " + errorstring;
+                        methodCheck = "LocalTime : " + errorstring;
                     }
                     if (result_CheckOCSP == CertificateStatus.VALID)
                     {
-                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = messValid; labelStatusCertificates.ForeColor = colorValid; btnAproove.Enabled = x509 == selectedCert; this.lblMethod.Text = meothodCheck; }));
+                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = messValid; labelStatusCertificates.ForeColor = colorValid; btnAproove.Enabled = x509 == selectedCert; this.lblMethod.Text = methodCheck; }));
                     }
                     else if (result_CheckOCSP == CertificateStatus.EXPIRED)
                     {
-                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Chứng thư số đã hết hạn"; btnAproove.Enabled = false; this.lblMethod.Text = meothodCheck; }));
+                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Chứng thư số đã hết hạn"; btnAproove.Enabled = false; this.lblMethod.Text = methodCheck; }));
                     }
                     else if (result_CheckOCSP == CertificateStatus.REVOKED)
                     {
-                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Chứng thư số đã bị thu hồi"; btnAproove.Enabled = false; this.lblMethod.Text = meothodCheck; }));
+                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Chứng thư số đã bị thu hồi"; btnAproove.Enabled = false; this.lblMethod.Text = methodCheck; }));
                     }
                     else if (result_CheckOCSP == CertificateStatus.INVALID)
                     {
-                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số."; this.lblMethod.Text = meothodCheck; btnAproove.Enabled = false; }));
+                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số."; this.lblMethod.Text = methodCheck; btnAproove.Enabled = false; }));
                     }
                     else if (result_CheckOCSP == CertificateStatus.Unknowned)
                     {
-                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Không tìm thấy thông tin kiểm tra trạng thái thu hồi chứng thư số. "; this.lblMethod.Text = meothodCheck; btnAproove.Enabled = false; }));
+                        labelStatusCertificates.Invoke(new Action(() => { labelStatusCertificates.Text = "Tình trạng: Không tìm thấy thông tin kiểm tra trạng thái thu hồi chứng thư số. "; this.lblMethod.Text = methodCheck; btnAproove.Enabled = false; }));
                     }
                 }
             }
@@ -432,10 +432,10 @@ namespace LorveRo.Host.Forms
                     }
                     if (temp.SUnit == "1")
                     {
-                        string Strou = info.getOUCertificate(x509.Subject);
-                        if (!string.IsNullOrEmpty(Strou))
+                        string unit = info.getOUCertificate(x509.Subject);
+                        if (!string.IsNullOrEmpty(unit))
                         {
-                            lblThongTin.Text = lblThongTin.Text + "," + Strou;
+                            lblThongTin.Text = lblThongTin.Text + "," + unit;
                         }
                         // The unit line is counted even when the certificate has no OU. This
                         // affects only the layout choice, not the text.
@@ -443,10 +443,10 @@ namespace LorveRo.Host.Forms
                     }
                     if (temp.SOrg == "1")
                     {
-                        string Stro = info.getOCertificate(x509.Subject);
-                        if (!string.IsNullOrEmpty(Stro))
+                        string organization = info.getOCertificate(x509.Subject);
+                        if (!string.IsNullOrEmpty(organization))
                         {
-                            lblThongTin.Text = lblThongTin.Text + "," + Stro;
+                            lblThongTin.Text = lblThongTin.Text + "," + organization;
                         }
                     }
                     orgProfile = true;
@@ -466,19 +466,19 @@ namespace LorveRo.Host.Forms
                     }
                     if (temp.SUnit == "1" && !orgProfile)
                     {
-                        string Strou = info.getOUCertificate(x509.Subject);
-                        if (!string.IsNullOrEmpty(Strou))
+                        string unit = info.getOUCertificate(x509.Subject);
+                        if (!string.IsNullOrEmpty(unit))
                         {
-                            lblThongTin.Text = lblThongTin.Text + Environment.NewLine + LabelSignTemplate.lblNhan_CoQuan_Sign + Strou;
+                            lblThongTin.Text = lblThongTin.Text + Environment.NewLine + LabelSignTemplate.lblNhan_CoQuan_Sign + unit;
                         }
                         valueSThongTin++;
                     }
                     if (temp.SOrg == "1" && !orgProfile)
                     {
-                        string Stro = info.getOCertificate(x509.Subject);
-                        if (!string.IsNullOrEmpty(Stro) && temp.SUnit == "1")
+                        string organization = info.getOCertificate(x509.Subject);
+                        if (!string.IsNullOrEmpty(organization) && temp.SUnit == "1")
                         {
-                            lblThongTin.Text = lblThongTin.Text + "," + Stro;
+                            lblThongTin.Text = lblThongTin.Text + "," + organization;
                         }
                         valueSThongTin++;
                     }
@@ -529,19 +529,19 @@ namespace LorveRo.Host.Forms
                     }
                     if (temp.SUnit == "1")
                     {
-                        string Strou = info.getOUCertificate(x509.Subject);
-                        if (!string.IsNullOrEmpty(Strou))
+                        string unit = info.getOUCertificate(x509.Subject);
+                        if (!string.IsNullOrEmpty(unit))
                         {
-                            lblThongTin.Text = lblThongTin.Text + Environment.NewLine + Strou;
+                            lblThongTin.Text = lblThongTin.Text + Environment.NewLine + unit;
                         }
                         valueSThongTin++;
                     }
                     if (temp.SOrg == "1")
                     {
-                        string Stro = info.getOCertificate(x509.Subject);
-                        if (!string.IsNullOrEmpty(Stro) && temp.SUnit == "1")
+                        string organization = info.getOCertificate(x509.Subject);
+                        if (!string.IsNullOrEmpty(organization) && temp.SUnit == "1")
                         {
-                            lblThongTin.Text = lblThongTin.Text + "," + Stro;
+                            lblThongTin.Text = lblThongTin.Text + "," + organization;
                         }
                         valueSThongTin++;
                     }
@@ -641,19 +641,19 @@ namespace LorveRo.Host.Forms
                     }
                     if (temp.SUnit == "1")
                     {
-                        string Strou = LabelSignTemplate.lblTCNhan_DonVi;
-                        if (!string.IsNullOrEmpty(Strou))
+                        string unit = LabelSignTemplate.lblTCNhan_DonVi;
+                        if (!string.IsNullOrEmpty(unit))
                         {
-                            lblThongTin.Text = lblThongTin.Text + "," + Strou;
+                            lblThongTin.Text = lblThongTin.Text + "," + unit;
                         }
                         valueSThongTin++;
                     }
                     if (temp.SOrg == "1")
                     {
-                        string Stro = LabelSignTemplate.lblTCNhan_CoQuan;
-                        if (!string.IsNullOrEmpty(Stro))
+                        string organization = LabelSignTemplate.lblTCNhan_CoQuan;
+                        if (!string.IsNullOrEmpty(organization))
                         {
-                            lblThongTin.Text = lblThongTin.Text + "," + Stro;
+                            lblThongTin.Text = lblThongTin.Text + "," + organization;
                         }
                     }
                     orgProfile = true;
@@ -671,10 +671,10 @@ namespace LorveRo.Host.Forms
                     }
                     if (temp.SOrg == "1" && !orgProfile)
                     {
-                        string Stro = LabelSignTemplate.lblNhan_CoQuan;
-                        if (!string.IsNullOrEmpty(Stro) && temp.SUnit == "1")
+                        string organization = LabelSignTemplate.lblNhan_CoQuan;
+                        if (!string.IsNullOrEmpty(organization) && temp.SUnit == "1")
                         {
-                            lblThongTin.Text = lblThongTin.Text + Environment.NewLine + Stro;
+                            lblThongTin.Text = lblThongTin.Text + Environment.NewLine + organization;
                         }
                         valueSThongTin++;
                     }
@@ -721,10 +721,10 @@ namespace LorveRo.Host.Forms
                     }
                     if (temp.SOrg == "1")
                     {
-                        string Stro = LabelSignTemplate.lbl_CoQuan;
-                        if (!string.IsNullOrEmpty(Stro) && temp.SUnit == "1")
+                        string organization = LabelSignTemplate.lbl_CoQuan;
+                        if (!string.IsNullOrEmpty(organization) && temp.SUnit == "1")
                         {
-                            lblThongTin.Text = lblThongTin.Text + "," + Stro;
+                            lblThongTin.Text = lblThongTin.Text + "," + organization;
                         }
                         valueSThongTin++;
                     }

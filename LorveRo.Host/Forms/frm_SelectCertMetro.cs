@@ -274,7 +274,7 @@ namespace LorveRo.Host.Forms
             btnAproove.Enabled = false;
         }
 
-        public string responeMethod = "";
+        public string responseMethod = "";
 
         /// <summary>
         /// This runs on the worker thread, so every UI change is marshalled through Invoke. A
@@ -308,7 +308,7 @@ namespace LorveRo.Host.Forms
                     string messValid = "Tình trạng: Chứng thư số có hiệu lực ";
                     Color colorValid = new Color();
                     colorValid = Color.Green;
-                    string meothodCheck = "";
+                    string methodCheck = "";
 
                     // kiểm tra xem chứng thư có bị thu hồi hay không, phương thức kiểm tra theo ưu tiên OCSP -> CRL
 
@@ -321,13 +321,13 @@ namespace LorveRo.Host.Forms
                     // used last.
                     CertificateStatus res1 = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.OCSP, ref res);
 
-                    meothodCheck = "OCSP [ " + res + " ]";
+                    methodCheck = "OCSP [ " + res + " ]";
 
                     if (res1 == CertificateStatus.CouldNotCheckRevocationStatus || res1 == CertificateStatus.OCSPNoResponse ||
                         res1 == CertificateStatus.OCSPNotSupported)
                     {
                         res1 = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.CRL, ref res);
-                        meothodCheck = "CRL [ " + res + " ]";
+                        methodCheck = "CRL [ " + res + " ]";
                     }
 
                     if (res1 == CertificateStatus.CouldNotCheckRevocationStatus || res1 == CertificateStatus.OCSPNoResponse ||
@@ -339,7 +339,7 @@ namespace LorveRo.Host.Forms
                         res1 = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.Localtime, ref res);
                         messValid = "Tình trạng: Chứng thư số có thời gian hợp lệ. Không kiểm tra được tình trạng thu hồi CTS thông qua OCSP và CRL";
                         colorValid = Color.Orange;
-                        meothodCheck = "LocalTime";
+                        methodCheck = "LocalTime";
                     }
 
 
@@ -353,7 +353,7 @@ namespace LorveRo.Host.Forms
                             labelStatusCertificates.Text = messValid;
                             labelStatusCertificates.ForeColor = colorValid;
                             btnAproove.Enabled = x509 == selectedCert;
-                            lblMethod.Text = "Phương thức kiểm tra: " + meothodCheck;
+                            lblMethod.Text = "Phương thức kiểm tra: " + methodCheck;
                         }
                         ));
                     }
@@ -363,7 +363,7 @@ namespace LorveRo.Host.Forms
                         {
                             labelStatusCertificates.Text = "Tình trạng: Chứng thư số đã hết hạn";
                             btnAproove.Enabled = false;
-                            lblMethod.Text = "Phương thức kiểm tra: " + meothodCheck;
+                            lblMethod.Text = "Phương thức kiểm tra: " + methodCheck;
                         }
                         ));
                     }
@@ -373,7 +373,7 @@ namespace LorveRo.Host.Forms
                         {
                             labelStatusCertificates.Text = "Tình trạng: Chứng thư số đã bị thu hồi. Vui lòng kiểm tra với nhà cung cấp CA.";
                             btnAproove.Enabled = false;
-                            lblMethod.Text = "Phương thức kiểm tra: " + meothodCheck;
+                            lblMethod.Text = "Phương thức kiểm tra: " + methodCheck;
                         }
                         ));
                     }
@@ -382,7 +382,7 @@ namespace LorveRo.Host.Forms
                         labelStatusCertificates.Invoke(new Action(() =>
                         {
                             labelStatusCertificates.Text = "Tình trạng: Không kiểm tra được tình trạng thu hồi chứng thư số.";                          
-                            lblMethod.Text = "Phương thức kiểm tra: " + meothodCheck;
+                            lblMethod.Text = "Phương thức kiểm tra: " + methodCheck;
                         }
                         ));
 
@@ -392,7 +392,7 @@ namespace LorveRo.Host.Forms
                         labelStatusCertificates.Invoke(new Action(() =>
                         {
                             labelStatusCertificates.Text = "Tình trạng: Không tìm thấy thông tin kiểm tra trạng thái thu hồi chứng thư số. ";
-                            lblMethod.Text = "Phương thức kiểm tra: " + meothodCheck;
+                            lblMethod.Text = "Phương thức kiểm tra: " + methodCheck;
                             btnAproove.Enabled = false;
                         }
                            ));
@@ -461,9 +461,9 @@ namespace LorveRo.Host.Forms
 
         private void linkMethod_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            // responeMethod is never assigned in this form, so this shows an empty string unless
+            // responseMethod is never assigned in this form, so this shows an empty string unless
             // code outside the form sets it.
-            MessageBox.Show(responeMethod);
+            MessageBox.Show(responseMethod);
         }
 
         protected override void Dispose(bool disposing)
