@@ -27,8 +27,7 @@ namespace LorveRo.Core.Common
                 store.Open(OpenFlags.OpenExistingOnly);
                 foreach (string serialNumber in serials)
                 {
-                    X509Certificate2Collection collection = new X509Certificate2Collection();
-                    collection = store.Certificates.Find(X509FindType.FindBySerialNumber, serialNumber, true);
+                    X509Certificate2Collection collection = store.Certificates.Find(X509FindType.FindBySerialNumber, serialNumber, true);
                     foreach (X509Certificate2 _cert in collection)
                     {
                         lstCerFulls.Add(_cert);
@@ -58,8 +57,7 @@ namespace LorveRo.Core.Common
             try
             {
                 store.Open(OpenFlags.OpenExistingOnly);
-                X509Certificate2Collection collection = new X509Certificate2Collection();
-                collection = store.Certificates.Find(X509FindType.FindBySerialNumber, serial, true);
+                X509Certificate2Collection collection = store.Certificates.Find(X509FindType.FindBySerialNumber, serial, true);
                 foreach (X509Certificate2 _cert in collection)
                 {
                     cerFull = _cert;
@@ -87,7 +85,7 @@ namespace LorveRo.Core.Common
             try
             {
                 store.Open(OpenFlags.OpenExistingOnly);
-                X509Certificate2Collection collection = new X509Certificate2Collection();
+                X509Certificate2Collection collection;
                 if (!string.IsNullOrEmpty(mst))
                 {
                     collection = store.Certificates.Find(X509FindType.FindBySubjectName, mst, false);
@@ -121,7 +119,7 @@ namespace LorveRo.Core.Common
             try
             {
                 store.Open(OpenFlags.OpenExistingOnly);
-                X509Certificate2Collection collection = new X509Certificate2Collection();
+                X509Certificate2Collection collection;
                 if (!string.IsNullOrEmpty(mst))
                 {
                     collection = store.Certificates.Find(X509FindType.FindBySubjectName, mst, false);

@@ -24,7 +24,7 @@ namespace LorveRo.Core.Sign
             X509Store store = new X509Store(StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadOnly);
             X509Certificate2Collection coll = store.Certificates;
-            X509Certificate2Collection fcollection = (X509Certificate2Collection)coll.Find(X509FindType.FindBySerialNumber, serialCert, true);
+            X509Certificate2Collection fcollection = coll.Find(X509FindType.FindBySerialNumber, serialCert, true);
             foreach (var item in fcollection)
             {
                 if (item.SerialNumber == serialCert)
@@ -176,7 +176,7 @@ namespace LorveRo.Core.Sign
                     {
                         SignOfficeLink(file.FullName, savePath, ref message);
                     }
-                    if (fileList.Count() > 0)
+                    if (fileList.Length > 0)
                     {
                         code = 0;
                     }

@@ -84,9 +84,7 @@ namespace LorveRo.Core.Sign
                         {
                             pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimestamp);
                         }
-                        var strReturn = Convert.ToBase64String(pdfSig.ApplyDigitalSignature());
-
-                        return strReturn;
+                        return Convert.ToBase64String(pdfSig.ApplyDigitalSignature());
 
                     }
                     catch (Exception ex)
@@ -323,9 +321,7 @@ namespace LorveRo.Core.Sign
                         {
                             pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimestamp);
                         }
-                        string strReturn = string.Empty;
-                        strReturn = Convert.ToBase64String(pdfSig.ApplyDigitalSignature());
-                        return strReturn;
+                        return Convert.ToBase64String(pdfSig.ApplyDigitalSignature());
 
                     }
                     catch (Exception ex)

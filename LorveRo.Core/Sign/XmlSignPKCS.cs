@@ -79,7 +79,6 @@ namespace LorveRo.Core.Sign
                         doc.XmlResolver = null;
                         string xmlData = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(fileData));
                         doc.LoadXml(xmlData);
-                        string _tagSigner = tagSigner;
                         //Define Node Signature.
                         XmlNodeList list = doc.GetElementsByTagName(nodeSignature);
                         //nếu chưa tồn tại tag ChuKySo tạo
@@ -99,17 +98,17 @@ namespace LorveRo.Core.Sign
                         // Only the result from the last container in list is kept.
                         foreach (XmlNode nodeItem in list)
                         {
-                            tagSignerNode = nodeItem.SelectSingleNode(_tagSigner);
+                            tagSignerNode = nodeItem.SelectSingleNode(tagSigner);
                         }
                         string sNodeName = tagSignerNode == null ? "" : tagSignerNode.Name;
                         if (sNodeName == "")
                         {
                             // The signer node is created under the first nodeSignature element in
                             // document order.
-                            XmlElement sNode = doc.CreateElement(_tagSigner);//Element de hien thi chu ky
+                            XmlElement sNode = doc.CreateElement(tagSigner);//Element de hien thi chu ky
                             XmlNode sParentNode = doc.SelectSingleNode("//" + nodeSignature);
                             sParentNode.AppendChild(sNode);
-                            tagSignerNode = sParentNode.SelectSingleNode(_tagSigner);
+                            tagSignerNode = sParentNode.SelectSingleNode(tagSigner);
                         }
                         //Node to be Signed
                         XmlNode nodeToBeSigned = doc.SelectSingleNode("//" + tagSign);
@@ -123,11 +122,9 @@ namespace LorveRo.Core.Sign
                         // and "Inv1" give "SigInv1", and the second reference below becomes
                         // "#ObjectSigInv1".
                         signedXml.Signature.Id = tagSigner + tagSignId;
-                        var idSig = signedXml.Signature.Id.ToString();
+                        var idSig = signedXml.Signature.Id;
                         //Add Reference 
                         XmlDsigC14NTransform c14 = new XmlDsigC14NTransform();
-
-                        c14 = new XmlDsigC14NTransform();
                         RSACryptoServiceProvider rsaKey = null;
                         try
                         {
@@ -141,7 +138,7 @@ namespace LorveRo.Core.Sign
                             rsaKey.FromXmlString(liveProviderXml);
                             signedXml.SigningKey = rsaKey;
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             rsaKey = item.PrivateKey as RSACryptoServiceProvider;
                             signedXml.SigningKey = rsaKey;
@@ -202,7 +199,7 @@ namespace LorveRo.Core.Sign
                         //Compute the signature
                         signedXml.ComputeSignature();
                         //Add a <ds:Signature ...> tag to the document
-                        System.Xml.XmlElement signature = signedXml.GetXml();
+                        XmlElement signature = signedXml.GetXml();
 
                         // The signature is attached only after it is computed. When it lies inside
                         // a referenced element, the enveloped transform keeps it out of that

@@ -44,7 +44,7 @@ namespace LorveRo.Host.API
             }
             catch (Exception ex)
             {
-                _logger.Error("getCert error: " + ex?.ToString());
+                _logger.Error("getCert error: " + ex.ToString());
                 return null;
             }
         }
@@ -143,7 +143,7 @@ namespace LorveRo.Host.API
             }
             catch (Exception ex)
             {
-                _logger.Error("SignXml error: " + ex?.ToString());
+                _logger.Error("SignXml error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
                 signinfo.Message = "Lỗi trong quá trình ký. Vui lòng thử lại";
                 signinfo.XmlData = null;
@@ -231,7 +231,7 @@ namespace LorveRo.Host.API
             }
             catch (Exception ex)
             {
-                _logger.Error("SignXml error: " + ex?.ToString());
+                _logger.Error("SignXml error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
                 signinfo.Message = "Lỗi trong quá trình ký. Vui lòng thử lại";
                 signinfo.XmlData = null;
@@ -246,9 +246,6 @@ namespace LorveRo.Host.API
             try
             {
                 string errMsg = string.Empty;
-                string CertSerial = string.Empty;
-                string algSign = string.Empty;
-                X509Certificate2 certSign = new X509Certificate2();
                
                 XmlSign xmlSign = new XmlSign(signinfo.CertSerial);
                 bool isSigned = xmlSign.SignDataPreSHA256(ref errMsg);
@@ -356,7 +353,7 @@ namespace LorveRo.Host.API
                     
                     if (errMsg.Contains("Invalid algorithm specified"))
                     {
-                        algSign = $"SHA1";
+                        algSign = "SHA1";
                         signinfo.XmlData = xmlSign.SignXmlTT78(xmlData, signinfo.TagSign, signinfo.NodeSignature, signinfo.TagSigner, ref errMsg, FromDate,signinfo.SignDate, algSign, ref CertSerial, ref certSign);
                         if (signinfo.XmlData == null)
                         {
@@ -475,7 +472,7 @@ namespace LorveRo.Host.API
 
                     if (errMsg.Contains("Invalid algorithm specified"))
                     {
-                        algSign = $"SHA1";
+                        algSign = "SHA1";
                         signinfo.XmlData = xmlSign.SignXmlMTT(xmlData, signinfo.TagSign, signinfo.NodeSignature, signinfo.TagSigner, ref errMsg, FromDate, signinfo.SignDate, algSign, ref CertSerial, ref certSign);
                         if (signinfo.XmlData == null)
                         {
@@ -531,18 +528,17 @@ namespace LorveRo.Host.API
                 int retValue = 100;
                 if (!string.IsNullOrWhiteSpace(signinfo.FileData))
                 {
-                    List<X509Certificate2> listCerts = new List<X509Certificate2>();
-                    listCerts = DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
+                    List<X509Certificate2> listCerts = DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
 
                     if (listCerts.Count > 0)
                     {
                         foreach (X509Certificate2 certSign in listCerts)
                         {
-                            string sigAlgorithm = $"SHA1RSA";
+                            string sigAlgorithm = "SHA1RSA";
 
                             if (certSign.SignatureAlgorithm.FriendlyName.ToUpper() == "SHA256RSA")
                             {
-                                sigAlgorithm = $"SHA256RSA";
+                                sigAlgorithm = "SHA256RSA";
                             }
                             var signDate = signinfo.SignDate;
                             if (string.IsNullOrEmpty(signDate))
@@ -602,7 +598,7 @@ namespace LorveRo.Host.API
                             {
                                 if (errMsg.Contains("Invalid algorithm specified"))
                                 {
-                                    sigAlgorithm = $"SHA1RSA";
+                                    sigAlgorithm = "SHA1RSA";
                                     signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, certSign, appearanceText, signinfo.FieldName, signinfo.SignDate, "", 2, "", signinfo.Page,
                                                                             signinfo.PX, signinfo.PY, signinfo.PW, signinfo.PH, signinfo.SignatureBorder, "", 0, sigAlgorithm,
                                                                             ref errMsg,ref retValue);

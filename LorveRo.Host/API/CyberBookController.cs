@@ -52,7 +52,7 @@ namespace LorveRo.Host.API
             catch (Exception e)
             {
                 response.Status = 101;
-                response.Description = "Error exceptions :" + e.Message.ToString();
+                response.Description = "Error exceptions :" + e.Message;
             }
 
             return response;
@@ -62,8 +62,7 @@ namespace LorveRo.Host.API
         [AcceptVerbs("GET", "POST")]
         public string GetCertStore(string mst)
         {
-            List<X509Certificate2> listCA = new List<X509Certificate2>();
-            listCA = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert2(mst);
+            List<X509Certificate2> listCA = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert2(mst);
 
             List<CertificateInfoRA> listCertificateInfo = new List<CertificateInfoRA>();
             int i = 0;
@@ -97,8 +96,7 @@ namespace LorveRo.Host.API
                     signinfo.Description = "FileData is empty";
                     return signinfo;
                 }
-                List<X509Certificate2> Certs = new List<X509Certificate2>();
-                Certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
+                List<X509Certificate2> Certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
                 if (Certs.Count > 0)
                 {
                     foreach (var cert in Certs)
@@ -173,7 +171,7 @@ namespace LorveRo.Host.API
             }
             catch (System.Exception ex)
             {
-                _logger.Error("CyberBook SignPdf error: " + ex?.ToString());
+                _logger.Error("CyberBook SignPdf error: " + ex.ToString());
                 signinfo.Status = 101;
                 signinfo.Description = "Lỗi trong quá trình ký. Vui lòng thử lại";
             }
@@ -198,8 +196,7 @@ namespace LorveRo.Host.API
                     return signinfo;
                 }
                 string err = "";
-                List<X509Certificate2> Certs = new List<X509Certificate2>();
-                Certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
+                List<X509Certificate2> Certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
                 if (Certs.Count > 0)
                 {
                     foreach (X509Certificate2 _cert in Certs)
@@ -224,7 +221,7 @@ namespace LorveRo.Host.API
             }
             catch (System.Exception ex)
             {
-                _logger.Error("CyberBook Office error: " + ex?.ToString());
+                _logger.Error("CyberBook Office error: " + ex.ToString());
                 signinfo.Status = 101;
                 signinfo.Description = "Lỗi trong quá trình ký. Vui lòng thử lại";
             }
@@ -240,7 +237,7 @@ namespace LorveRo.Host.API
             try
             {
                 string err = "";
-                X509Certificate2 cert = new X509Certificate2(); ;
+                X509Certificate2 cert = new X509Certificate2();
                 signinfo.Status = FileStatus.New;
                 LorveRo.Core.Sign.XmlSign XmlSig = new Core.Sign.XmlSign(signinfo.CertSerial);
                 XmlSig.IncludeKeyInfo = true;
@@ -275,7 +272,7 @@ namespace LorveRo.Host.API
             }
             catch (System.Exception ex)
             {
-                _logger.Error("CyberBook SignXmlNTK error: " + ex?.ToString());
+                _logger.Error("CyberBook SignXmlNTK error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
                 signinfo.Message = "Lỗi trong quá trình ký. Vui lòng thử lại";
                 signinfo.XmlData = null;
@@ -293,7 +290,7 @@ namespace LorveRo.Host.API
             {
                 string err = "";
                 string CertSerial = "";
-                X509Certificate2 cert = new X509Certificate2(); ;
+                X509Certificate2 cert = new X509Certificate2();
                 signinfo.Status = FileStatus.New;
                 LorveRo.Core.Sign.XmlSign XmlSig = new Core.Sign.XmlSign(signinfo.CertSerial);
                 string[] dateFormats = { "dd-MM-yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy", "dd/MM/yyyy" };
@@ -324,7 +321,7 @@ namespace LorveRo.Host.API
             }
             catch (System.Exception ex)
             {
-                _logger.Error("CyberBook SignXmlTT32 error: " + ex?.ToString());
+                _logger.Error("CyberBook SignXmlTT32 error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
                 signinfo.Message = "Lỗi trong quá trình ký. Vui lòng thử lại";
                 signinfo.XmlData = null;
@@ -344,7 +341,7 @@ namespace LorveRo.Host.API
                 string err = "";
                 string CertSerial = "";
                 string algor = string.Empty;
-                X509Certificate2 cert = new X509Certificate2(); ;
+                X509Certificate2 cert = new X509Certificate2();
                 signinfo.Status = FileStatus.New;
                 LorveRo.Core.Sign.XmlSign XmlSig = new Core.Sign.XmlSign(signinfo.CertSerial);
                 XmlSig.IncludeKeyInfo = false;
@@ -405,7 +402,7 @@ namespace LorveRo.Host.API
             }
             catch (System.Exception ex)
             {
-                _logger.Error("CyberBook SignXmlTT78 error: " + ex?.ToString());
+                _logger.Error("CyberBook SignXmlTT78 error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
                 signinfo.Message = "Lỗi trong quá trình ký. Vui lòng thử lại" + ex.Message;
                 signinfo.XmlData = null;

@@ -20,11 +20,9 @@ namespace LorveRo.Host.API
         [AcceptVerbs("GET", "POST")]
         public string Version()
         {
-            string result = "";
             Assembly assembly = Assembly.GetExecutingAssembly();
             FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(assembly.Location);
-            result = fileVersionInfo.FileVersion;
-            return result;
+            return fileVersionInfo.FileVersion;
 
         }
 

@@ -130,7 +130,7 @@ namespace LorveRo.Host.API
             }
             catch (Exception ex)
             {
-                _logger.Error("Pdf error: " + ex?.ToString());
+                _logger.Error("Pdf error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
                 signinfo.ErrorDetail = "Lỗi trong quá trình ký. Vui lòng thử lại";
             }
@@ -148,8 +148,7 @@ namespace LorveRo.Host.API
                 
                 if (!String.IsNullOrWhiteSpace(signinfo.FileData))
                 {
-                    List<X509Certificate2> listcert = new List<X509Certificate2>();
-                    listcert = DigitalCertificateInfo.GetListCert(signinfo?.CertSerial);
+                    List<X509Certificate2> listcert = DigitalCertificateInfo.GetListCert(signinfo?.CertSerial);
                     if (listcert.Count > 0)
                     {
                         foreach (X509Certificate2 _cert in listcert)
@@ -169,7 +168,7 @@ namespace LorveRo.Host.API
 
                                 _logger.Info("2 tstTime:" + tstTime.ToString());
                                 SignDate = tstTime.ToString("dd-MM-yyyy HH:mm:ss");
-                                _logger.Info("3 tstTime:" + SignDate.ToString());
+                                _logger.Info("3 tstTime:" + SignDate);
 
                             }
 
@@ -262,7 +261,7 @@ namespace LorveRo.Host.API
             }
             catch (Exception ex)
             {
-                _logger.Error("Pdf serial error: " + ex?.ToString());
+                _logger.Error("Pdf serial error: " + ex.ToString());
                 signinfo.Status = 101;
                 signinfo.ErrorDetail = "Lỗi trong quá trình ký. Vui lòng thử lại";
             }
@@ -330,7 +329,7 @@ namespace LorveRo.Host.API
             }
             catch (Exception ex)
             {
-                _logger.Error("Office  error: " + ex?.ToString());
+                _logger.Error("Office  error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
                 signinfo.ErrorDetail = "Lỗi trong quá trình ký. Vui lòng thử lại";
             }

@@ -53,7 +53,7 @@ namespace LorveRo.Host.API
 
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.OpenExistingOnly);
-            X509Certificate2Collection certFiltereds = new X509Certificate2Collection();
+            X509Certificate2Collection certFiltereds;
             if (string.IsNullOrEmpty(Mst))
                 certFiltereds = store.Certificates.Find(X509FindType.FindByIssuerName, "", false);
             else
@@ -107,7 +107,7 @@ namespace LorveRo.Host.API
                                              , out myDT);
 
                 string dateformat = myDT.ToString("dd-MM-yyyy");
-                DateTime myDateTime = DateTime.ParseExact(dateformat, "dd-MM-yyyy", null); ;
+                DateTime myDateTime = DateTime.ParseExact(dateformat, "dd-MM-yyyy", null);
                 if (myDateTime <= DateTime.Now)
                 {
                     if (signinfo?.XmlData != null)
@@ -159,7 +159,7 @@ namespace LorveRo.Host.API
                     signinfo.XmlData = null;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 signinfo.Status = FileStatus.Error;
                 signinfo.Message = "Lỗi trong quá trình ký. Vui lòng thử lại";
@@ -177,8 +177,7 @@ namespace LorveRo.Host.API
                 string message = "";
                 int result = 100;
 
-                List<X509Certificate2> certs = new List<X509Certificate2>();
-                certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
+                List<X509Certificate2> certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
                 if (certs.Count > 0)
                 {
                     foreach (X509Certificate2 cert in certs)
@@ -320,7 +319,7 @@ namespace LorveRo.Host.API
                     signinfo.ErrorDetail = "Không tìm thấy chứng thư số.";
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 signinfo.Status = FileStatus.Error;
                 signinfo.ErrorDetail = "Lỗi trong quá trình ký. Vui lòng thử lại";
@@ -345,8 +344,7 @@ namespace LorveRo.Host.API
             {
                 string message = "";
 
-                List<X509Certificate2> certs = new List<X509Certificate2>();
-                certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
+                List<X509Certificate2> certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
                 if (certs.Count > 0)
                 {
                     foreach (X509Certificate2 cert in certs)
@@ -398,7 +396,7 @@ namespace LorveRo.Host.API
                     signinfo.ErrorDetail = "Không tìm thấy chứng thư số.";
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 signinfo.Status = FileStatus.Error;
                 signinfo.ErrorDetail = "Lỗi trong quá trình ký. Vui lòng thử lại";

@@ -65,8 +65,7 @@ namespace LorveRo.Host.API
             List<CertificateInfo> lstcertinfo = new List<CertificateInfo>();
             try
             {
-                X509Certificate2Collection lstCer = new X509Certificate2Collection();
-                lstCer = DigitalCertificateInfo.GetCertificatesFromStore(false, Mst);
+                X509Certificate2Collection lstCer = DigitalCertificateInfo.GetCertificatesFromStore(false, Mst);
 
                 int i = 1;
                 foreach (X509Certificate2 Cert in lstCer)

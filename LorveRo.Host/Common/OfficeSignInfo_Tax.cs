@@ -65,10 +65,8 @@ namespace LorveRo.Host.Common
             {
                 // Get file name
                 string FileName = System.IO.Path.GetFileName(this.FilePath);
-                // Get new name
-                string NewFileName = System.IO.Path.GetFileName(FileName);
                 // Parse the full path of output file
-                string FullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.FilePath), System.DateTime.Now.ToString("HHmm") + "signed_" + NewFileName);
+                string FullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.FilePath), System.DateTime.Now.ToString("HHmm") + "signed_" + FileName);
                 // The file goes beside FilePath. Example: FilePath "C:\in\a.xml" at 14:05 gives
                 // "C:\in\1405signed_a.xml". The same name within one minute overwrites the earlier
                 // file.

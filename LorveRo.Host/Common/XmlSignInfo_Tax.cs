@@ -67,10 +67,8 @@ namespace LorveRo.Host.Common
             {
                 // Get file name
                 string FileName = System.IO.Path.GetFileName(this.FilePathSave);
-                // Get new name
-                string NewFileName = System.IO.Path.GetFileName(FileName);
                 // Parse the full path of output file
-                string FullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.FilePathSave), System.DateTime.Now.ToString("HHmm") + "signed_" + NewFileName);
+                string FullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.FilePathSave), System.DateTime.Now.ToString("HHmm") + "signed_" + FileName);
                 // Saves made in the same minute with the same name overwrite each other.
                 if (this.Save(FullName) == true)
                     return true;

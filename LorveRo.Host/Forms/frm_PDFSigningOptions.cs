@@ -65,27 +65,27 @@ namespace LorveRo.Host.Forms
                 // OpenExistingOnly means a missing My store throws instead of being created; that
                 // exception is logged and turns into a null result.
                 store.Open(OpenFlags.OpenExistingOnly);
-                X509Certificate2Collection collectionValidKeyUsage = new X509Certificate2Collection();
+                X509Certificate2Collection certificates;
                 if (!string.IsNullOrEmpty(Mst))
                 {
                     // FindBySubjectName does a substring match on the subject, so more than one
                     // certificate can come back when Mst appears in several subjects. The last
                     // argument false keeps expired and untrusted certificates in the list so the
                     // background check can report on them.
-                    collectionValidKeyUsage = store.Certificates.Find(X509FindType.FindBySubjectName, Mst, false);
+                    certificates = store.Certificates.Find(X509FindType.FindBySubjectName, Mst, false);
                 }
                 else
                     if (!string.IsNullOrEmpty(SerialCert))
                 {
                     // Serial numbers are compared as upper-case hex text, so a lower-case serial
                     // passed in by the caller still matches.
-                    collectionValidKeyUsage = store.Certificates.Find(X509FindType.FindBySerialNumber, SerialCert.ToUpper(), false);
+                    certificates = store.Certificates.Find(X509FindType.FindBySerialNumber, SerialCert.ToUpper(), false);
                 }
                 else
                 {
-                    collectionValidKeyUsage = store.Certificates.Find(X509FindType.FindByIssuerName, "", false);
+                    certificates = store.Certificates.Find(X509FindType.FindByIssuerName, "", false);
                 }
-                return collectionValidKeyUsage;
+                return certificates;
             }
             catch (Exception ex)
             {
@@ -247,7 +247,6 @@ namespace LorveRo.Host.Forms
                     string messValid = "Tình trạng: Chứng thư số có hiệu lực ";
                     string methodCheck = "";
                     string errorstring = "";
-                    string exStr = "";
                     colorValid = Color.Green;
                     // errorstring is passed by ref and overwritten by each later attempt, so
                     // methodCheck always describes the last method tried.

@@ -85,7 +85,7 @@ namespace LorveRo.Host.Forms
             {
                 certStore.Open(OpenFlags.OpenExistingOnly);
 
-                X509Certificate2Collection Certs = new X509Certificate2Collection();
+                X509Certificate2Collection Certs;
 
                 _logger.Info("2. GetCertificatesFromStore:" + Mst);
                 _logger.Info("3. GetCertificatesFromStore:" + certStore.Certificates.Count);
