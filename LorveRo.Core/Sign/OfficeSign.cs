@@ -64,7 +64,7 @@ namespace LorveRo.Core.Sign
                     officeSignature.DigitalSignatureCertificate = cert;
                     officeSignature.ApplyDigitalSignature(id, outputFiled);
 
-                    byte[] updatedFileData = System.IO.File.ReadAllBytes(outputFiled);
+                    byte[] updatedFileData = File.ReadAllBytes(outputFiled);
                     string strBase64 = Convert.ToBase64String(updatedFileData);
 
 
@@ -103,7 +103,7 @@ namespace LorveRo.Core.Sign
                 officeSignature.DigitalSignatureCertificate = x509;
                 officeSignature.ApplyDigitalSignature(id, outputFiled);
 
-                byte[] updatedFileData = System.IO.File.ReadAllBytes(outputFiled);
+                byte[] updatedFileData = File.ReadAllBytes(outputFiled);
                 string strBase64 = Convert.ToBase64String(updatedFileData);
 
                 File.Delete(id);

@@ -82,7 +82,7 @@ namespace LorveRo.Core.Sign
                         pdfSig.SignatureStandard = PdfSignatureStandard.Timestamp;
                         if (!String.IsNullOrEmpty(urlTimestamp))
                         {
-                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimestamp);
+                            pdfSig.TimeStamping.ServerUrl = new Uri(urlTimestamp);
                         }
                         return Convert.ToBase64String(pdfSig.ApplyDigitalSignature());
 
@@ -208,7 +208,7 @@ namespace LorveRo.Core.Sign
 
                         if (!String.IsNullOrEmpty(urlTimestamp))
                         {
-                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimestamp);
+                            pdfSig.TimeStamping.ServerUrl = new Uri(urlTimestamp);
                         }
                         string strReturn = string.Empty;
                         if(!string.IsNullOrEmpty(fieldName))
@@ -319,7 +319,7 @@ namespace LorveRo.Core.Sign
                         pdfSig.SignatureStandard = PdfSignatureStandard.Timestamp;
                         if (!String.IsNullOrEmpty(urlTimestamp))
                         {
-                            pdfSig.TimeStamping.ServerUrl = new System.Uri(urlTimestamp);
+                            pdfSig.TimeStamping.ServerUrl = new Uri(urlTimestamp);
                         }
                         return Convert.ToBase64String(pdfSig.ApplyDigitalSignature());
 

@@ -77,7 +77,7 @@ namespace LorveRo.Core.Sign
                         // during the load.
                         doc.PreserveWhitespace = true;
                         doc.XmlResolver = null;
-                        string xmlData = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(fileData));
+                        string xmlData = Encoding.UTF8.GetString(Convert.FromBase64String(fileData));
                         doc.LoadXml(xmlData);
                         //Define Node Signature.
                         XmlNodeList list = doc.GetElementsByTagName(nodeSignature);

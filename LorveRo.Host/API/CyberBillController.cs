@@ -88,7 +88,7 @@ namespace LorveRo.Host.API
                 _logger.Info("2 tstTime:" + seAsiaTime.ToString());
                 if (FromDate <= seAsiaTime.AddMinutes(5))
                 {
-                    if (signinfo?.XmlData != null)
+                    if (signinfo.XmlData != null)
                     {
                         signinfo.XmlData = xmlSign.SignXml(signinfo.XmlData, signinfo.TypeID, ref errMsg, FromDate, ref CertSerial,ref certSign);
                     }
@@ -107,13 +107,13 @@ namespace LorveRo.Host.API
                                 nInfoCertificate nInfo = new nInfoCertificate();
                                 string uID = nInfo.fX509GetUID(certSign);
                                 string taxid = uID.Substring(uID.LastIndexOf(":") + 1);
-                                string signernamecert = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false);
+                                string signernamecert = certSign.GetNameInfo(X509NameType.SimpleName, false);
 
                                 string subjectcert = certSign.Subject;
                                 string serialcert = certSign.SerialNumber;
                                 int isSigned = 1;
                                 string clientname = "CyberBill Cloud";
-                                string certcompany = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, true);
+                                string certcompany = certSign.GetNameInfo(X509NameType.SimpleName, true);
                                 string validfromcert = certSign.NotBefore.ToString();
                                 string validtocert = certSign.NotAfter.ToString();
                                 LogingServer.SaveLog(url_api, datetime, taxid, signernamecert, subjectcert, serialcert, isSigned, clientname, resToken.token, certcompany, validfromcert, validtocert);
@@ -177,7 +177,7 @@ namespace LorveRo.Host.API
                
                 if (FromDate <= seAsiaTime.AddMinutes(5))
                 {
-                    if (signinfo?.XmlData != null)
+                    if (signinfo.XmlData != null)
                     {
                         signinfo.XmlData = xmlSign.SignXmlTT32(signinfo.XmlData, signinfo.TypeID, ref errMsg, FromDate, signinfo.SignDate, ref CertSerial, ref certSign);
                     }
@@ -196,13 +196,13 @@ namespace LorveRo.Host.API
                                 nInfoCertificate nInfo = new nInfoCertificate();
                                 string uID = nInfo.fX509GetUID(certSign);
                                 string taxid = uID.Substring(uID.LastIndexOf(":") + 1);
-                                string signernamecert = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false);
+                                string signernamecert = certSign.GetNameInfo(X509NameType.SimpleName, false);
 
                                 string subjectcert = certSign.Subject;
                                 string serialcert = certSign.SerialNumber;
                                 int isSigned = 1;
                                 string clientname = "CyberBill Cloud";
-                                string certcompany = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, true);
+                                string certcompany = certSign.GetNameInfo(X509NameType.SimpleName, true);
                                 string validfromcert = certSign.NotBefore.ToString();
                                 string validtocert = certSign.NotAfter.ToString();
                                 LogingServer.SaveLog(url_api, datetime, taxid, signernamecert, subjectcert, serialcert, isSigned, clientname, resToken.token, certcompany, validfromcert, validtocert);
@@ -311,7 +311,7 @@ namespace LorveRo.Host.API
                 if (FromDate <= seAsiaTime.AddMinutes(5))
                 {
                     _logger.Info("SIGN");
-                    if (signinfo?.XmlData != null)
+                    if (signinfo.XmlData != null)
                     {
                         signinfo.XmlData = xmlSign.SignXmlTT78(xmlData, signinfo.TagSign, signinfo.NodeSignature,signinfo.TagSigner,ref errMsg, FromDate, signinfo.SignDate,algSign, ref CertSerial, ref certSign);
 
@@ -331,12 +331,12 @@ namespace LorveRo.Host.API
                                 nInfoCertificate nInfo = new nInfoCertificate();
                                 string uID = nInfo.fX509GetUID(certSign);
                                 string taxid = uID.Substring(uID.LastIndexOf(":") + 1);
-                                string signernamecert = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false);
+                                string signernamecert = certSign.GetNameInfo(X509NameType.SimpleName, false);
                                 string subjectcert = certSign.Subject;
                                 string serialcert = certSign.SerialNumber;
                                 int isSigned = 1;
                                 string clientname = "CyberBill Cloud";
-                                string certcompany = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, true);
+                                string certcompany = certSign.GetNameInfo(X509NameType.SimpleName, true);
                                 string validfromcert = certSign.NotBefore.ToString();
                                 string validtocert = certSign.NotAfter.ToString();
                                 LogingServer.SaveLog(url_api, datetime, taxid, signernamecert, subjectcert, serialcert, isSigned, clientname, resToken.token, certcompany, validfromcert, validtocert);
@@ -430,7 +430,7 @@ namespace LorveRo.Host.API
                 _logger.Info("2 tstTime:" + seAsiaTime.ToString());
                 if (FromDate <= seAsiaTime.AddMinutes(5))
                 {
-                    if (signinfo?.XmlData != null)
+                    if (signinfo.XmlData != null)
                     {
                         signinfo.XmlData = xmlSign.SignXmlMTT(xmlData, signinfo.TagSign, signinfo.NodeSignature, signinfo.TagSigner, ref errMsg, FromDate, signinfo.SignDate, algSign, ref CertSerial, ref certSign);
 
@@ -450,12 +450,12 @@ namespace LorveRo.Host.API
                                 nInfoCertificate nInfo = new nInfoCertificate();
                                 string uID = nInfo.fX509GetUID(certSign);
                                 string taxid = uID.Substring(uID.LastIndexOf(":") + 1);
-                                string signernamecert = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false);
+                                string signernamecert = certSign.GetNameInfo(X509NameType.SimpleName, false);
                                 string subjectcert = certSign.Subject;
                                 string serialcert = certSign.SerialNumber;
                                 int isSigned = 1;
                                 string clientname = "CyberBill Cloud";
-                                string certcompany = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, true);
+                                string certcompany = certSign.GetNameInfo(X509NameType.SimpleName, true);
                                 string validfromcert = certSign.NotBefore.ToString();
                                 string validtocert = certSign.NotAfter.ToString();
                                 LogingServer.SaveLog(url_api, datetime, taxid, signernamecert, subjectcert, serialcert, isSigned, clientname, resToken.token, certcompany, validfromcert, validtocert);
@@ -552,7 +552,7 @@ namespace LorveRo.Host.API
                                 signDate = seAsiaTime.ToString();
 
                             }
-                            var appearanceText = "Ký bởi : " + certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false) + "\nNgày ký: " + signDate;
+                            var appearanceText = "Ký bởi : " + certSign.GetNameInfo(X509NameType.SimpleName, false) + "\nNgày ký: " + signDate;
                             PdfSign pdfSign = new PdfSign();
                             signinfo.Status = FileStatus.New;
                             signinfo.FileDataSigned = pdfSign.SignPdfBase64(signinfo.FileData, certSign, appearanceText, signinfo.FieldName, signinfo.SignDate, "", 2, "", signinfo.Page,
@@ -576,12 +576,12 @@ namespace LorveRo.Host.API
                                         nInfoCertificate nInfo = new nInfoCertificate();
                                         string uID = nInfo.fX509GetUID(certSign);
                                         string taxid = uID.Substring(uID.LastIndexOf(":") + 1);
-                                        string signernamecert = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false);
+                                        string signernamecert = certSign.GetNameInfo(X509NameType.SimpleName, false);
                                         string subjectcert = certSign.Subject;
                                         string serialcert = certSign.SerialNumber;
                                         int isSigned = 1;
                                         string clientname = "CyberBill Cloud";
-                                        string certcompany = certSign.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, true);
+                                        string certcompany = certSign.GetNameInfo(X509NameType.SimpleName, true);
                                         string validfromcert = certSign.NotBefore.ToString();
                                         string validtocert = certSign.NotAfter.ToString();
                                         LogingServer.SaveLog(url_api, datetime, taxid, signernamecert, subjectcert, serialcert, isSigned, clientname, resToken.token, certcompany, validfromcert, validtocert);

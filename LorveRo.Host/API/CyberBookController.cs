@@ -62,7 +62,7 @@ namespace LorveRo.Host.API
         [AcceptVerbs("GET", "POST")]
         public string GetCertStore(string mst)
         {
-            List<X509Certificate2> listCA = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert2(mst);
+            List<X509Certificate2> listCA = DigitalCertificateInfo.GetListCert2(mst);
 
             List<CertificateInfoRA> listCertificateInfo = new List<CertificateInfoRA>();
             int i = 0;
@@ -96,7 +96,7 @@ namespace LorveRo.Host.API
                     signinfo.Description = "FileData is empty";
                     return signinfo;
                 }
-                List<X509Certificate2> Certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
+                List<X509Certificate2> Certs = DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
                 if (Certs.Count > 0)
                 {
                     foreach (var cert in Certs)
@@ -110,9 +110,9 @@ namespace LorveRo.Host.API
                         string _SignDate = signinfo.SignDate;
                         if( string.IsNullOrEmpty(signinfo.SignDate))
                         {
-                            System.DateTime dtime = DateTime.Now;
+                            DateTime dtime = DateTime.Now;
                             TimeZoneInfo BaoCaoTimeZone = TimeZoneInfo.FindSystemTimeZoneById("SE Asia Standard Time");
-                            DateTime dtimebc = System.TimeZoneInfo.ConvertTime(dtime, TimeZoneInfo.Local, BaoCaoTimeZone);
+                            DateTime dtimebc = TimeZoneInfo.ConvertTime(dtime, TimeZoneInfo.Local, BaoCaoTimeZone);
                             _logger.Info("2 tstTime:" + dtimebc.ToString());
                             _SignDate = dtimebc.ToString("dd-MM-yyyy HH:mm:ss");
                         }
@@ -169,7 +169,7 @@ namespace LorveRo.Host.API
                     signinfo.Description = "Không tìm thấy chứng thư số.";
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 _logger.Error("CyberBook SignPdf error: " + ex.ToString());
                 signinfo.Status = 101;
@@ -196,12 +196,12 @@ namespace LorveRo.Host.API
                     return signinfo;
                 }
                 string err = "";
-                List<X509Certificate2> Certs = LorveRo.Core.Common.DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
+                List<X509Certificate2> Certs = DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
                 if (Certs.Count > 0)
                 {
                     foreach (X509Certificate2 _cert in Certs)
                     {
-                        LorveRo.Core.Sign.OfficeSign officeSig = new LorveRo.Core.Sign.OfficeSign("");
+                        OfficeSign officeSig = new OfficeSign("");
                         signinfo.FileDataSigned = officeSig.SignOfficeBase64(signinfo.FileData, _cert, ref err);
                         if (!string.IsNullOrEmpty(signinfo.FileDataSigned))
                         {
@@ -219,7 +219,7 @@ namespace LorveRo.Host.API
                     signinfo.Description = "Không tìm thấy chứng thư số.";
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 _logger.Error("CyberBook Office error: " + ex.ToString());
                 signinfo.Status = 101;
@@ -239,7 +239,7 @@ namespace LorveRo.Host.API
                 string err = "";
                 X509Certificate2 cert = new X509Certificate2();
                 signinfo.Status = FileStatus.New;
-                LorveRo.Core.Sign.XmlSign XmlSig = new Core.Sign.XmlSign(signinfo.CertSerial);
+                XmlSign XmlSig = new XmlSign(signinfo.CertSerial);
                 XmlSig.IncludeKeyInfo = true;
                 XmlSig.IncludeSignatureCertificate = true;
                 XmlSig.RemoveWhitespaces = true;
@@ -270,7 +270,7 @@ namespace LorveRo.Host.API
                     signinfo.XmlData = null;
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 _logger.Error("CyberBook SignXmlNTK error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
@@ -292,7 +292,7 @@ namespace LorveRo.Host.API
                 string CertSerial = "";
                 X509Certificate2 cert = new X509Certificate2();
                 signinfo.Status = FileStatus.New;
-                LorveRo.Core.Sign.XmlSign XmlSig = new Core.Sign.XmlSign(signinfo.CertSerial);
+                XmlSign XmlSig = new XmlSign(signinfo.CertSerial);
                 string[] dateFormats = { "dd-MM-yyyy HH:mm:ss", "dd/MM/yyyy HH:mm:ss", "dd-MM-yyyy", "dd/MM/yyyy" };
                 DateTime tSignDate = DateTime.ParseExact(signinfo.SignDate, dateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None);
                 if (tSignDate <= DateTime.Now.AddMinutes(5))
@@ -319,7 +319,7 @@ namespace LorveRo.Host.API
                     signinfo.XmlData = null;
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 _logger.Error("CyberBook SignXmlTT32 error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;
@@ -343,7 +343,7 @@ namespace LorveRo.Host.API
                 string algor = string.Empty;
                 X509Certificate2 cert = new X509Certificate2();
                 signinfo.Status = FileStatus.New;
-                LorveRo.Core.Sign.XmlSign XmlSig = new Core.Sign.XmlSign(signinfo.CertSerial);
+                XmlSign XmlSig = new XmlSign(signinfo.CertSerial);
                 XmlSig.IncludeKeyInfo = false;
                 XmlSig.IncludeSignatureCertificate = true;
                 XmlSig.RemoveWhitespaces = true;
@@ -400,7 +400,7 @@ namespace LorveRo.Host.API
                     return signinfo;
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 _logger.Error("CyberBook SignXmlTT78 error: " + ex.ToString());
                 signinfo.Status = FileStatus.Error;

@@ -141,7 +141,7 @@ namespace LorveRo.Host.API
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 _logger.Error(ex.ToString());
                 signinfo.Status = FileStatus.Error;
@@ -172,7 +172,7 @@ namespace LorveRo.Host.API
                 if(!string.IsNullOrEmpty(signinfo.FileData))
                 {
                     {
-                        cert = LorveRo.Core.Common.DigitalCertificateInfo.GetCert(signinfo.CertSerial);
+                        cert = DigitalCertificateInfo.GetCert(signinfo.CertSerial);
                         TemplatePDF = form.TemplatePDF;
                         form.Dispose();
 
@@ -265,7 +265,7 @@ namespace LorveRo.Host.API
                     }
                 } 
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 _logger.Error(ex.ToString());
                 signinfo.Status = FileStatus.Error;

@@ -16,7 +16,7 @@ namespace LorveRo.Host.API
     public class InfoController : ApiController
     {
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public string Version()
         {

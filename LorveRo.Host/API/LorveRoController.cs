@@ -148,7 +148,7 @@ namespace LorveRo.Host.API
                 
                 if (!String.IsNullOrWhiteSpace(signinfo.FileData))
                 {
-                    List<X509Certificate2> listcert = DigitalCertificateInfo.GetListCert(signinfo?.CertSerial);
+                    List<X509Certificate2> listcert = DigitalCertificateInfo.GetListCert(signinfo.CertSerial);
                     if (listcert.Count > 0)
                     {
                         foreach (X509Certificate2 _cert in listcert)
@@ -285,7 +285,7 @@ namespace LorveRo.Host.API
                     if (signinfo?.FileData != null)
                     {
                         signinfo.Status = FileStatus.New;
-                        signinfo.DataSigned = _sign.SignOfficeBase64(signinfo?.FileData, _cert, ref ErrorDetail);
+                        signinfo.DataSigned = _sign.SignOfficeBase64(signinfo.FileData, _cert, ref ErrorDetail);
 
                         signinfo.Status = FileStatus.Signed;
                         try

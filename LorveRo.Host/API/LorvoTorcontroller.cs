@@ -22,9 +22,9 @@ namespace LorveRo.Host.API
     {
         [HttpPost]
         [AcceptVerbs("GET", "POST")]
-        public Common.CertificateInfo GetCert(string Mst)
+        public CertificateInfo GetCert(string Mst)
         {
-            Common.CertificateInfo certinfo = new Common.CertificateInfo();
+            CertificateInfo certinfo = new CertificateInfo();
 
             frm_SelectCertMetro frm = new frm_SelectCertMetro(Mst);
             frm.Cert = new CertificateInfo();
@@ -47,9 +47,9 @@ namespace LorveRo.Host.API
         /// <returns></returns>
         [HttpPost]
         [AcceptVerbs("GET", "POST")]
-        public List<Common.CertificateInfo> GetCertString(string Mst)
+        public List<CertificateInfo> GetCertString(string Mst)
         {
-            List<Common.CertificateInfo> list = new List<Common.CertificateInfo>();
+            List<CertificateInfo> list = new List<CertificateInfo>();
 
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.OpenExistingOnly);
@@ -64,7 +64,7 @@ namespace LorveRo.Host.API
             while (enumerator.MoveNext())
             {
                 X509Certificate2 c = enumerator.Current;
-                Common.CertificateInfo certinfo = new Common.CertificateInfo();
+                CertificateInfo certinfo = new CertificateInfo();
                 certinfo.Serial = c.SerialNumber;
                 certinfo.CN = c.GetNameInfo(X509NameType.SimpleName, false);
                 certinfo.IssuedBy = c.GetNameInfo(X509NameType.SimpleName, true);
@@ -73,7 +73,7 @@ namespace LorveRo.Host.API
                 certinfo.Base64 = Convert.ToBase64String(c.Export(X509ContentType.Cert));
                 //GetUID
                 X509Certificate2 cert = new X509Certificate2(c.Export(X509ContentType.Cert));
-                LorveRo.Host.Helpers.nInfoCertificate nInfo = new LorveRo.Host.Helpers.nInfoCertificate();
+                nInfoCertificate nInfo = new nInfoCertificate();
                 certinfo.UID = nInfo.GetUID(cert);
                 certinfo.Email = nInfo.getEmailCertificate(cert);
 
@@ -84,7 +84,7 @@ namespace LorveRo.Host.API
 
         [HttpPost]
         [AcceptVerbs("GET", "POST")]
-        public Common.XmlSignInfo_BHXH SignXml([FromBody]XmlSignInfo_BHXH signinfo)
+        public XmlSignInfo_BHXH SignXml([FromBody]XmlSignInfo_BHXH signinfo)
         {
             try
             {
@@ -92,7 +92,7 @@ namespace LorveRo.Host.API
                 X509Certificate2 certBHXH = new X509Certificate2();
 
                 signinfo.Status = FileStatus.New;
-                LorveRo.Core.Sign.XmlSign xmlsign = new LorveRo.Core.Sign.XmlSign(signinfo.CertSerial);
+                XmlSign xmlsign = new XmlSign(signinfo.CertSerial);
 
                 xmlsign.IncludeKeyInfo = true;
                 xmlsign.IncludeSignatureCertificate = true;
@@ -103,14 +103,14 @@ namespace LorveRo.Host.API
                 DateTime.TryParseExact(signinfo.SignDate
                                              , "dd-MM-yyyy HH:mm:ss"
                                              , CultureInfo.InvariantCulture
-                                             , System.Globalization.DateTimeStyles.None
+                                             , DateTimeStyles.None
                                              , out myDT);
 
                 string dateformat = myDT.ToString("dd-MM-yyyy");
                 DateTime myDateTime = DateTime.ParseExact(dateformat, "dd-MM-yyyy", null);
                 if (myDateTime <= DateTime.Now)
                 {
-                    if (signinfo?.XmlData != null)
+                    if (signinfo.XmlData != null)
                     {
                         signinfo.XmlData = xmlsign.SignXml(signinfo.XmlData, signinfo.SignDate, signinfo.TagSign, signinfo.TagSignName, ref message, ref certBHXH);
                     }
@@ -122,7 +122,7 @@ namespace LorveRo.Host.API
 
                         try
                         {
-                            LorveRo.Host.Helpers.ResponeTokenAPI logcare = LorveRo.Host.Helpers.LogingServer.Login();
+                            ResponeTokenAPI logcare = LogingServer.Login();
                             if (!string.IsNullOrEmpty(logcare.token))
                             {
                                 string ep = "api/lorvotor/signxml";
@@ -170,7 +170,7 @@ namespace LorveRo.Host.API
 
         [HttpPost]
         [AcceptVerbs("GET", "POST")]
-        public Common.PdfSignInfo_BHXH SignPdf([FromBody]PdfSignInfo_BHXH signinfo)
+        public PdfSignInfo_BHXH SignPdf([FromBody]PdfSignInfo_BHXH signinfo)
         {
             try
             {
@@ -192,7 +192,7 @@ namespace LorveRo.Host.API
                             SignDate = DateTime.Now.ToString();
                         string signContent = "Ký bởi : " + cert.GetNameInfo(X509NameType.SimpleName, false) + "\nNgày ký: " + SignDate;
 
-                        LorveRo.Core.Sign.PdfSign pdfsign = new LorveRo.Core.Sign.PdfSign();
+                        PdfSign pdfsign = new PdfSign();
                         signinfo.Status = FileStatus.New;
                         if (signinfo.TypeSign == 1 || signinfo.TypeSign == 2 || signinfo.TypeSign == 3)
                         {
@@ -256,7 +256,7 @@ namespace LorveRo.Host.API
                             signinfo.ErrorDetail = "";
                             try
                             {
-                                LorveRo.Host.Helpers.ResponeTokenAPI logcare = LorveRo.Host.Helpers.LogingServer.Login();
+                                ResponeTokenAPI logcare = LogingServer.Login();
                                 if (!string.IsNullOrEmpty(logcare.token))
                                 {
                                     string ep = "api/lorvotor/signpdf";
@@ -330,10 +330,10 @@ namespace LorveRo.Host.API
 
         [HttpPost]
         [AcceptVerbs("GET", "POST")]
-        public Common.OfficeSignInfo_Sign SignOffice([FromBody]OfficeSignInfo_Sign signinfo)
+        public OfficeSignInfo_Sign SignOffice([FromBody]OfficeSignInfo_Sign signinfo)
         {
             signinfo = signinfo ?? new OfficeSignInfo_Sign();
-            if (signinfo?.FileData == null)
+            if (signinfo.FileData == null)
             {
                 signinfo.Status = FileStatus.Error;
                 signinfo.ErrorDetail = "Không có dữ liệu ký";
@@ -349,16 +349,16 @@ namespace LorveRo.Host.API
                 {
                     foreach (X509Certificate2 cert in certs)
                     {
-                        LorveRo.Core.Sign.OfficeSign officesign = new LorveRo.Core.Sign.OfficeSign("");
+                        OfficeSign officesign = new OfficeSign("");
 
                         signinfo.Status = FileStatus.New;
-                        signinfo.DataSigned = officesign.SignOfficeBase64(signinfo?.FileData, cert, ref message);
+                        signinfo.DataSigned = officesign.SignOfficeBase64(signinfo.FileData, cert, ref message);
                         signinfo.Status = FileStatus.Signed;
                         if (!string.IsNullOrEmpty(signinfo.DataSigned))
                         {
                             try
                             {
-                                LorveRo.Host.Helpers.ResponeTokenAPI logcare = LorveRo.Host.Helpers.LogingServer.Login();
+                                ResponeTokenAPI logcare = LogingServer.Login();
                                 if (!string.IsNullOrEmpty(logcare.token))
                                 {
                                     string ep = "api/lorvotor/signoffice";

@@ -21,7 +21,7 @@ namespace LorveRo.Host.API
     {
         private static readonly ILog _logger = LogManager.GetLogger("SolnoRex");
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public CertificateInfo GetCert(string Mst)
         {
@@ -39,7 +39,7 @@ namespace LorveRo.Host.API
             return _CertificateInfo;
         }
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public CertificateInfo GetCertAll()
         {
@@ -58,7 +58,7 @@ namespace LorveRo.Host.API
             return _CertificateInfo;
         }
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public List<CertificateInfo> GetCertStore(string Mst)
         {
@@ -95,7 +95,7 @@ namespace LorveRo.Host.API
             }
         }
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public XmlSignInfo_Tax SignXml([FromBody] XmlSignInfo_Tax signinfo)
         {
@@ -106,17 +106,17 @@ namespace LorveRo.Host.API
                 X509Certificate2 pCertSign = new X509Certificate2();
 
                 XmlSign xmlsign = new XmlSign(signinfo.CertSerial);
-                if (signinfo?.NodeId == null || signinfo?.NodeId == "")
+                if (signinfo.NodeId == null || signinfo.NodeId == "")
                 {
                     signinfo.NodeId = "_NODE_TO_SIGN";
                 }
 
-                if (signinfo?.FileType == 1)
+                if (signinfo.FileType == 1)
                 {
-                    if (signinfo?.FilePath != null)
+                    if (signinfo.FilePath != null)
                     {
                         signinfo.Status = FileStatus.New;
-                        signinfo.FilePathSave = xmlsign.SignLinkXmlFile(signinfo?.FilePath, signinfo.FilePathSave, signinfo.NodeId, ref ErrorDetail);
+                        signinfo.FilePathSave = xmlsign.SignLinkXmlFile(signinfo.FilePath, signinfo.FilePathSave, signinfo.NodeId, ref ErrorDetail);
                         signinfo.Status = signinfo.FilePathSave != null ? FileStatus.Signed : FileStatus.Error;
                         signinfo.ErrorDetail = ErrorDetail;
                     }
@@ -126,12 +126,12 @@ namespace LorveRo.Host.API
                         signinfo.ErrorDetail = "Không tìm thấy đường dẫn file ký";
                     }
                 }
-                else if (signinfo?.FileType == 2)
+                else if (signinfo.FileType == 2)
                 {
-                    if (signinfo?.FileData != null)
+                    if (signinfo.FileData != null)
                     {
                         signinfo.Status = FileStatus.New;
-                        signinfo.FileData = xmlsign.SignXmlFile(signinfo?.FileData, signinfo?.NodeId, ref ErrorDetail, ref pCertSign);
+                        signinfo.FileData = xmlsign.SignXmlFile(signinfo.FileData, signinfo.NodeId, ref ErrorDetail, ref pCertSign);
                         if (signinfo.FileData == null)
                         {
                             signinfo.Status = FileStatus.Error;
@@ -176,12 +176,12 @@ namespace LorveRo.Host.API
                     }
 
                 }
-                else if (signinfo?.FileType == 3)
+                else if (signinfo.FileType == 3)
                 {
                     if (!String.IsNullOrEmpty(signinfo.FilePath))
                     {
                         signinfo.Status = FileStatus.New;
-                        int result= xmlsign.SignFolderXml(signinfo?.FilePath, signinfo?.FilePathSave, signinfo?.NodeId, ref ErrorDetail);
+                        int result= xmlsign.SignFolderXml(signinfo.FilePath, signinfo.FilePathSave, signinfo.NodeId, ref ErrorDetail);
                         if (result == 0)
                         {
                             signinfo.Status = FileStatus.Signed;
@@ -218,7 +218,7 @@ namespace LorveRo.Host.API
 
         }
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public XmlSignInfo_Tax_NTK SignXmlNTK([FromBody] XmlSignInfo_Tax_NTK signinfo)
         {
@@ -236,7 +236,7 @@ namespace LorveRo.Host.API
                 DateTime signdate = DateTime.ParseExact(signinfo.SignDate, dateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None);
                 if (signdate<=DateTime.Now)
                 {
-                    if(signinfo?.XmlData  != null)
+                    if(signinfo.XmlData  != null)
                     {
                         signinfo.XmlData = xmlsign.SignXmlNTK(signinfo.XmlData, signinfo.SignDate,signinfo.TagSign, signinfo.TagSignName, ref ErrorDetail, ref pCertSign);
                     }
@@ -301,7 +301,7 @@ namespace LorveRo.Host.API
             return signinfo;
 
         }
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public XmlSignInfo_Tax_NTK SignXmlNTKTT80([FromBody] XmlSignInfo_Tax_NTK signinfo)
         {
@@ -315,7 +315,7 @@ namespace LorveRo.Host.API
                 xmlsign.IncludeKeyInfo = true;
                 xmlsign.IncludeSignatureCertificate = true;
                 xmlsign.RemoveWhitespaces = true;                    
-                    if (signinfo?.XmlData != null)
+                    if (signinfo.XmlData != null)
                     {
                         signinfo.XmlData = xmlsign.SignXmlNTKTT80(signinfo.XmlData, ref ErrorDetail, ref pCertSign);
                     }
@@ -373,7 +373,7 @@ namespace LorveRo.Host.API
 
         }
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public XmlSignInfo_Tax_NTK SignXmlNTDT([FromBody] XmlSignInfo_Tax_NTK signinfo)
         {
@@ -397,7 +397,7 @@ namespace LorveRo.Host.API
                 DateTime fromdate = DateTime.ParseExact(ngayXuLy, "dd-MM-yyyy", null);
                 if (fromdate<=DateTime.Now)
                 {
-                    if(signinfo?.XmlData  != null)
+                    if(signinfo.XmlData  != null)
                     {
                         signinfo.XmlData = xmlsign.SignXmlNTDT(signinfo.XmlData, fromdate, signinfo.SignDate, signinfo.TagSign, signinfo.TagPath, ref ErrorDetail, ref pCertSign);
                     }
@@ -464,7 +464,7 @@ namespace LorveRo.Host.API
         }
 
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public XmlSignInfo_Tax_NTK SignXmlNNH([FromBody] XmlSignInfo_Tax_NTK signinfo)
         {
@@ -488,7 +488,7 @@ namespace LorveRo.Host.API
                 DateTime fromdate = DateTime.ParseExact(ngayXuLy, "dd-MM-yyyy", null);
                 if (fromdate <= DateTime.Now)
                 {
-                    if (signinfo?.XmlData != null)
+                    if (signinfo.XmlData != null)
                     {
                         signinfo.XmlData = xmlsign.SignXmlNTDT(signinfo.XmlData, fromdate,signinfo.SignDate, signinfo.TagSign, signinfo.TagPath, ref ErrorDetail, ref pCertSign);
                     }
@@ -555,7 +555,7 @@ namespace LorveRo.Host.API
 
 
 
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [AcceptVerbs("GET", "POST")]
         public OfficeSignInfo_Tax SignOffice([FromBody] OfficeSignInfo_Tax signinfo)
         {
@@ -566,12 +566,12 @@ namespace LorveRo.Host.API
 
                 OfficeSign officesign = new OfficeSign(signinfo.CertSerial);
 
-                if (signinfo?.FileType == 1)
+                if (signinfo.FileType == 1)
                 {
-                    if (signinfo?.FilePath != null)
+                    if (signinfo.FilePath != null)
                     {
                         signinfo.Status = FileStatus.New;
-                        signinfo.FilePathSave = officesign.SignOfficeLink(signinfo?.FilePath, signinfo.FilePathSave, ref ErrorDetail);
+                        signinfo.FilePathSave = officesign.SignOfficeLink(signinfo.FilePath, signinfo.FilePathSave, ref ErrorDetail);
                         signinfo.Status = signinfo.FilePathSave != null ? FileStatus.Signed : FileStatus.Error;
                         signinfo.ErrorDetail = ErrorDetail;
                     }
@@ -581,12 +581,12 @@ namespace LorveRo.Host.API
                         signinfo.ErrorDetail = "Không tìm thấy đường dẫn file ký";
                     }
                 }
-                else if (signinfo?.FileType == 2)
+                else if (signinfo.FileType == 2)
                 {
-                    if (signinfo?.FileData != null)
+                    if (signinfo.FileData != null)
                     {
                         signinfo.Status = FileStatus.New;
-                        signinfo.FileData = officesign.SignOfficeBase64(signinfo?.FileData, ref ErrorDetail, ref pCertSign);
+                        signinfo.FileData = officesign.SignOfficeBase64(signinfo.FileData, ref ErrorDetail, ref pCertSign);
                         if (signinfo.FileData == null)
                         {
                             signinfo.Status = FileStatus.Error;
@@ -630,12 +630,12 @@ namespace LorveRo.Host.API
                         signinfo.ErrorDetail = "Không có dữ liệu ký";
                     }
                 }
-                else if (signinfo?.FileType == 3)
+                else if (signinfo.FileType == 3)
                 {
                     if (!String.IsNullOrEmpty(signinfo.FilePath))
                     {
                         signinfo.Status = FileStatus.New;
-                        int result= officesign.SignOfficeFolder(signinfo?.FilePath, signinfo?.FilePathSave, ref ErrorDetail);
+                        int result= officesign.SignOfficeFolder(signinfo.FilePath, signinfo.FilePathSave, ref ErrorDetail);
                         if (result == 0)
                         {
                             signinfo.Status = FileStatus.Signed;

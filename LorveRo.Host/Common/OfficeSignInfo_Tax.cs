@@ -64,9 +64,9 @@ namespace LorveRo.Host.Common
             if (this.FileData != null)
             {
                 // Get file name
-                string FileName = System.IO.Path.GetFileName(this.FilePath);
+                string FileName = Path.GetFileName(this.FilePath);
                 // Parse the full path of output file
-                string FullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.FilePath), System.DateTime.Now.ToString("HHmm") + "signed_" + FileName);
+                string FullName = Path.Combine(Path.GetDirectoryName(this.FilePath), System.DateTime.Now.ToString("HHmm") + "signed_" + FileName);
                 // The file goes beside FilePath. Example: FilePath "C:\in\a.xml" at 14:05 gives
                 // "C:\in\1405signed_a.xml". The same name within one minute overwrites the earlier
                 // file.

@@ -66,9 +66,9 @@ namespace LorveRo.Host.Common
             if (this.FileData != null)
             {
                 // Get file name
-                string FileName = System.IO.Path.GetFileName(this.FilePathSave);
+                string FileName = Path.GetFileName(this.FilePathSave);
                 // Parse the full path of output file
-                string FullName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.FilePathSave), System.DateTime.Now.ToString("HHmm") + "signed_" + FileName);
+                string FullName = Path.Combine(Path.GetDirectoryName(this.FilePathSave), System.DateTime.Now.ToString("HHmm") + "signed_" + FileName);
                 // Saves made in the same minute with the same name overwrite each other.
                 if (this.Save(FullName) == true)
                     return true;
