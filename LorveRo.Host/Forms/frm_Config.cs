@@ -73,9 +73,9 @@ namespace LorveRo.Host.Forms
                 List<string> lstTemplate = xml.Root.Elements("Template").Attributes("Name").Select(x => (string)x)
                     .ToList();
                 cbxTemplate.Items.Add("Tạo mẫu mới");
-                foreach (string lstTem in lstTemplate)
+                foreach (string templateName in lstTemplate)
                 {
-                    cbxTemplate.Items.Add(lstTem);
+                    cbxTemplate.Items.Add(templateName);
                 }
 
                 // Reselects the entry whose text matches the name box. After a save, this keeps

@@ -379,7 +379,7 @@ namespace LorveRo.Host.Forms
                     string name = element.Attribute("Name").Value;
                     if (name == nameTemplate)
                     {
-                        TemplatePDF tempp = new TemplatePDF
+                        temppdf = new TemplatePDF
                         {
                             Name = name,
                             AppearanceMode = element.Attribute("AppearanceMode").Value,
@@ -392,7 +392,6 @@ namespace LorveRo.Host.Forms
                             STime = element.Attribute("STime").Value,
                             Base64Images = element.Element("Base64Images").Value
                         };
-                        temppdf = tempp;
                     }
                 }
                 return temppdf;

@@ -306,37 +306,36 @@ namespace LorveRo.Host.Forms
                 else
                 {
                     string messValid = "Tình trạng: Chứng thư số có hiệu lực ";
-                    Color colorValid = new Color();
-                    colorValid = Color.Green;
+                    Color colorValid = Color.Green;
                     string methodCheck = "";
 
                     // kiểm tra xem chứng thư có bị thu hồi hay không, phương thức kiểm tra theo ưu tiên OCSP -> CRL
 
-                    string res = "";
+                    string checkDetail = "";
 
                     // The revocation checks run in priority order: OCSP first, then CRL, then
                     // local time only. Each later step runs only if the earlier one ends in
-                    // CouldNotCheck, OCSPNoResponse or OCSPNotSupported. res is shared across the
-                    // calls, so the method text shows the response text from the step that was
+                    // CouldNotCheck, OCSPNoResponse or OCSPNotSupported. checkDetail is shared across
+                    // the calls, so the method text shows the response text from the step that was
                     // used last.
-                    CertificateStatus res1 = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.OCSP, ref res);
+                    CertificateStatus checkStatus = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.OCSP, ref checkDetail);
 
-                    methodCheck = "OCSP [ " + res + " ]";
+                    methodCheck = "OCSP [ " + checkDetail + " ]";
 
-                    if (res1 == CertificateStatus.CouldNotCheckRevocationStatus || res1 == CertificateStatus.OCSPNoResponse ||
-                        res1 == CertificateStatus.OCSPNotSupported)
+                    if (checkStatus == CertificateStatus.CouldNotCheckRevocationStatus || checkStatus == CertificateStatus.OCSPNoResponse ||
+                        checkStatus == CertificateStatus.OCSPNotSupported)
                     {
-                        res1 = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.CRL, ref res);
-                        methodCheck = "CRL [ " + res + " ]";
+                        checkStatus = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.CRL, ref checkDetail);
+                        methodCheck = "CRL [ " + checkDetail + " ]";
                     }
 
-                    if (res1 == CertificateStatus.CouldNotCheckRevocationStatus || res1 == CertificateStatus.OCSPNoResponse ||
-                            res1 == CertificateStatus.OCSPNotSupported)
+                    if (checkStatus == CertificateStatus.CouldNotCheckRevocationStatus || checkStatus == CertificateStatus.OCSPNoResponse ||
+                            checkStatus == CertificateStatus.OCSPNotSupported)
                     {
                         // The local-time fallback only checks the validity dates. A Valid result
                         // from it is shown in orange with a warning that revocation could not be
                         // checked.
-                        res1 = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.Localtime, ref res);
+                        checkStatus = DigitalCertificate.VerifyDigitalCertificate(x509, VerificationType.Localtime, ref checkDetail);
                         messValid = "Tình trạng: Chứng thư số có thời gian hợp lệ. Không kiểm tra được tình trạng thu hồi CTS thông qua OCSP và CRL";
                         colorValid = Color.Orange;
                         methodCheck = "LocalTime";
@@ -346,7 +345,7 @@ namespace LorveRo.Host.Forms
                     // Only the Valid branch turns approval on, and only for the certificate still
                     // selected. The selection turned it off before the check, and OCSPNotSupported
                     // matches no branch here, so it leaves the label untouched.
-                    if (res1 == CertificateStatus.Valid)
+                    if (checkStatus == CertificateStatus.Valid)
                     {
                         labelStatusCertificates.Invoke(new Action(() =>
                         {
@@ -357,7 +356,7 @@ namespace LorveRo.Host.Forms
                         }
                         ));
                     }
-                    else if (res1 == CertificateStatus.Expired)
+                    else if (checkStatus == CertificateStatus.Expired)
                     {
                         labelStatusCertificates.Invoke(new Action(() =>
                         {
@@ -367,7 +366,7 @@ namespace LorveRo.Host.Forms
                         }
                         ));
                     }
-                    else if (res1 == CertificateStatus.Revoked)
+                    else if (checkStatus == CertificateStatus.Revoked)
                     {
                         labelStatusCertificates.Invoke(new Action(() =>
                         {
@@ -377,7 +376,7 @@ namespace LorveRo.Host.Forms
                         }
                         ));
                     }
-                    else if (res1 == CertificateStatus.CouldNotCheckRevocationStatus)
+                    else if (checkStatus == CertificateStatus.CouldNotCheckRevocationStatus)
                     {
                         labelStatusCertificates.Invoke(new Action(() =>
                         {
@@ -387,7 +386,7 @@ namespace LorveRo.Host.Forms
                         ));
 
                     }
-                    else if (res1 == CertificateStatus.OCSPNoResponse)
+                    else if (checkStatus == CertificateStatus.OCSPNoResponse)
                     {
                         labelStatusCertificates.Invoke(new Action(() =>
                         {
