@@ -122,8 +122,8 @@ namespace LorveRo.Host.API
 
                         try
                         {
-                            ResponeTokenAPI logcare = LogingServer.Login();
-                            if (!string.IsNullOrEmpty(logcare.token))
+                            ResponeTokenAPI loginResult = LogingServer.Login();
+                            if (!string.IsNullOrEmpty(loginResult.token))
                             {
                                 string ep = "api/lorvotor/signxml";
                                 string callDate = DateTime.Now.ToString();
@@ -138,7 +138,7 @@ namespace LorveRo.Host.API
                                 string organization = certBHXH.GetNameInfo(X509NameType.SimpleName, true);
                                 string validFrom = certBHXH.NotBefore.ToString();
                                 string validTo = certBHXH.NotAfter.ToString();
-                                LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, logcare.token, organization, validFrom, validTo);
+                                LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, loginResult.token, organization, validFrom, validTo);
 
                             }
                         }
@@ -216,26 +216,26 @@ namespace LorveRo.Host.API
                         }
                         else
                         {
-                            SignaturePosition cyPosition = SignaturePosition.Left;
+                            SignaturePosition position = SignaturePosition.Left;
                             switch (signinfo.TypeSign)
                             {
                                 case 4:
-                                    cyPosition = SignaturePosition.Left;
+                                    position = SignaturePosition.Left;
                                     break;
                                 case 5:
-                                    cyPosition = SignaturePosition.Center;
+                                    position = SignaturePosition.Center;
                                     break;
                                 case 6:
-                                    cyPosition = SignaturePosition.Right;
+                                    position = SignaturePosition.Right;
                                     break;
                                 case 7:
-                                    cyPosition = SignaturePosition.BottomLeft;
+                                    position = SignaturePosition.BottomLeft;
                                     break;
                                 case 8:
-                                    cyPosition = SignaturePosition.BottomCenter;
+                                    position = SignaturePosition.BottomCenter;
                                     break;
                                 case 9:
-                                    cyPosition = SignaturePosition.BottomRight;
+                                    position = SignaturePosition.BottomRight;
                                     break;
                             }
 
@@ -246,7 +246,7 @@ namespace LorveRo.Host.API
                                                                                       , 2
                                                                                       , ""
                                                                                       , signinfo.Page
-                                                                                      , cyPosition
+                                                                                      , position
                                                                                       , ref message);
                         }
 
@@ -256,8 +256,8 @@ namespace LorveRo.Host.API
                             signinfo.ErrorDetail = "";
                             try
                             {
-                                ResponeTokenAPI logcare = LogingServer.Login();
-                                if (!string.IsNullOrEmpty(logcare.token))
+                                ResponeTokenAPI loginResult = LogingServer.Login();
+                                if (!string.IsNullOrEmpty(loginResult.token))
                                 {
                                     string ep = "api/lorvotor/signpdf";
                                     string callDate = DateTime.Now.ToString();
@@ -272,7 +272,7 @@ namespace LorveRo.Host.API
                                     string organization = cert.GetNameInfo(X509NameType.SimpleName, true);
                                     string validFrom = cert.NotBefore.ToString();
                                     string validTo = cert.NotAfter.ToString();
-                                    LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, logcare.token, organization, validFrom, validTo);
+                                    LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, loginResult.token, organization, validFrom, validTo);
 
                                 }
                             }
@@ -358,8 +358,8 @@ namespace LorveRo.Host.API
                         {
                             try
                             {
-                                ResponeTokenAPI logcare = LogingServer.Login();
-                                if (!string.IsNullOrEmpty(logcare.token))
+                                ResponeTokenAPI loginResult = LogingServer.Login();
+                                if (!string.IsNullOrEmpty(loginResult.token))
                                 {
                                     string ep = "api/lorvotor/signoffice";
                                     string callDate = DateTime.Now.ToString();
@@ -374,7 +374,7 @@ namespace LorveRo.Host.API
                                     string organization = cert.GetNameInfo(X509NameType.SimpleName, true);
                                     string validFrom = cert.NotBefore.ToString();
                                     string validTo = cert.NotAfter.ToString();
-                                    LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, logcare.token, organization, validFrom, validTo);
+                                    LogingServer.SaveLog(ep, callDate, certCode, alias, subject, serial, documentType, clientName, loginResult.token, organization, validFrom, validTo);
 
                                 }
                             }
