@@ -175,12 +175,12 @@ namespace LorveRo.Core.Sign
                         // Two references are made, one to the signed element and one to an Object
                         // named "Object" plus the signature Id. Both Ids must resolve in the
                         // document when the signature is computed.
-                        string[] node = { tagSignId, @"Object" + idSig };
-                        foreach (string item1 in node)
+                        string[] referenceIds = { tagSignId, @"Object" + idSig };
+                        foreach (string referenceId in referenceIds)
                         {
                             //Create Reference
                             Reference reference = new Reference();
-                            reference.Uri = "#" + item1;
+                            reference.Uri = "#" + referenceId;
                             if (!string.IsNullOrEmpty(alg))
                             {
                                 if (alg == "SHA256")
@@ -189,7 +189,7 @@ namespace LorveRo.Core.Sign
                                 }
                             }
                             XmlDsigEnvelopedSignatureTransform env = new XmlDsigEnvelopedSignatureTransform();
-                            if (item1 != "SigningTime")
+                            if (referenceId != "SigningTime")
                             {
                                 reference.AddTransform(env);
                             }
